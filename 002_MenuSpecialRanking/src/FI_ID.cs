@@ -1,0 +1,32 @@
+public enum FI_ID
+{
+	FACEICON = 0x0,
+	ICONMAT = 0x1,
+	COST = 0x2,
+	NEW = 0x3,
+	USE = 0x4,
+	NOTUSE = 0x5,
+	LEVEL = 0x6,
+	COSTOVER = 0x7,
+	HP = 0x8,
+	ATTACK = 0x9,
+	RECOVER = 0xA,
+	ATB_ICON = 0xB,
+	EVOLVE = 0xC,
+	RARITY = 0xD,
+	ATB_FRAME = 0xE,
+	RARE_FRAME = 0xF,
+	EMPTY_FRAME = 0x10,
+	LABEL = 0x11,
+	BONUS = 0x12,
+	LOCK = 0x13,
+	/// <summary>
+	/// MAX is not the last value: ATB_ICON_SUB through BASEICON follow at 0x15 to 0x19.
+	/// </summary>
+	MAX = 0x14,
+	ATB_ICON_SUB = 0x15,
+	OVERDIVE = 0x16,
+	OVERDIVE_MAX = 0x17,
+	GRAY_FRAME = 0x18,
+	BASEICON = 0x19
+}

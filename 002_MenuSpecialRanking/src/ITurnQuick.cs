@@ -1,0 +1,5 @@
+using System;
+
+public interface ITurnQuick {
+	void TurnQuick(int count, int turn, Action<BlockObject> showEffect);
+}

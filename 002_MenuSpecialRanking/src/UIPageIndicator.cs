@@ -1,0 +1,107 @@
+using UnityEngine;
+using System.Linq;
+
+[RequireComponent(typeof(UICompositeToggle))]
+public class UIPageIndicator : UITable
+{
+	[SerializeField]
+	UICompositeToggle origin;
+
+	UICompositeToggle _toggle;
+	UICompositeToggle toggle
+	{
+		get
+		{
+			if( !_toggle )
+			{
+				_toggle = GetComponent< UICompositeToggle >();
+			}
+			return _toggle;
+		}
+	}
+
+	[SerializeField]
+	int maxpage;
+	public int maxPage
+	{
+		get
+		{
+			return maxpage;
+		}
+
+		set
+		{
+			if(maxpage != value)
+			{
+				maxpage = value;
+				ResetIndicator();
+			}
+		}
+	}
+
+	public int currentPage
+	{
+		get
+		{
+			return toggle.indexValue;
+		}
+		set
+		{
+			toggle.indexValue = value;
+		}
+	}
+	
+	void ResetIndicator()
+	{
+		if(!origin)
+		{
+			return;
+		}
+		origin.gameObject.SetActive(false);
+
+		int num = GetChildList().Count;
+
+		// Indicators are only ever added, never removed, when the page count goes down.
+		if(maxpage <= num)
+		{
+			return;
+		}
+
+		for( int i = 0; i < maxpage - num; i++ )
+		{
+
+			UICompositeToggle compositeToggle = origin.CopyObject< UICompositeToggle >( Hierarchy.Sibling.Last );
+			
+			compositeToggle.transform.parent = transform;
+			
+			compositeToggle.gameObject.SetActive(true);
+			
+			toggle.AddToggleList( compositeToggle );
+		}
+
+		var list = GetChildList();
+
+		Bounds b = NGUIMath.CalculateRelativeWidgetBounds( list[ 0 ] );
+
+		// Writes the current page again now that the group has more entries, so the new indicators
+		// show the right state.
+		toggle.indexValue = currentPage;
+
+		repositionNow = true;
+
+		// Each reset adds another handler to onReposition, and every handler shifts the table left
+		// by half its width.
+		onReposition += () =>
+		{
+			if( list.Count == 0 )
+			{
+				return;
+			}
+			Vector3 v = ( list.Last().localPosition - list.First().localPosition );
+			v /= 2;
+			v.x += padding.x + b.extents.x;
+
+			transform.localPosition -= v;
+		};
+	}
+}
