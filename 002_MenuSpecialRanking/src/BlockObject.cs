@@ -25,6 +25,20 @@ public class BlockObject
 		BLOCK_CANNON =         1 << 24,
 		BLOCK_CANT_BREAK =     1 << 25,
 		BLOCK_BLACKHOLE =      1 << 26,
+		// 主に対象外のマスの判定に使う状態
+		BLOCK_FIXED =          1 << 5,
+		BLOCK_ATTACK =         1 << 6,
+		BLOCK_SP =             1 << 14,
+		BLOCK_ANIM =           1 << 15,
+		BLOCK_GATE =           1 << 16,
+		BLOCK_BREAK =          1 << 17,
+		BLOCK_DROP =           1 << 18,
+		BLOCK_ORBIT =          1 << 19,
+		STEALTH =              1 << 27,
+		BLOCK_DAMAGE =         1 << 28,
+		BLOCK_BIND =           1 << 29,
+		BLOCK_GEM =            BLOCK_IDLE,
+		BLOCK_SKILL =          BLOCK_SKILL_SELECT | BLOCK_SKILL_RESERVE,
 	}
 
 	public enum FIELD_STATUS : int

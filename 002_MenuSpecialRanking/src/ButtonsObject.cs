@@ -35,6 +35,9 @@ public class ButtonsObject : MonoBehaviour
     [HideInInspector]
     [SerializeField]
     public delegate void callbackButton(int idx, int param);
+
+	// Button indexes; 1 is the cancel button of the sort popups.
+	public enum buttonID { BUTTON_ID_CANCEL = 1 }
 		
 	//-----------------------------------------------------
 	//	初期化処理

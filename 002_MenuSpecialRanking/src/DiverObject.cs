@@ -302,7 +302,7 @@ public class DiverObject : MonoBehaviour
 			}
 			else if (prog_id == "rmN")
 			{
-				skill = new SkillColorBreak(skillID, imageID, elementID, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rm_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num);
+				skill = new SkillColorBreak(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rm_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num);
 				float num3 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
 				// Unlike the break skills, this clamp allows 0, so a dmg_rate below 100 can reduce
 				// the multiplier down to zero.
@@ -310,7 +310,7 @@ public class DiverObject : MonoBehaviour
 			}
 			else if (prog_id == "healColor")
 			{
-				skill = new SkillHeal(skillID, imageID, elementID, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal, false);
+				skill = new SkillHeal(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal, false);
 			}
 			else if (prog_id == "healDiver")
 			{
@@ -369,23 +369,23 @@ public class DiverObject : MonoBehaviour
 			}
 			else if (prog_id == "rectColorChange")
 			{
-				skill = new SkillRectColorChange(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate);
+				skill = new SkillRectColorChange(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate);
 			}
 			else if (prog_id == "crossColorChange")
 			{
-				skill = new SkillCrossColorChange(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color));
+				skill = new SkillCrossColorChange(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color));
 			}
 			else if (prog_id == "linkColorChange")
 			{
-				skill = new SkillLinkColorChange(skillID, imageID, elementID, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color));
+				skill = new SkillLinkColorChange(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color));
 			}
 			else if (prog_id == "colorChangeEx")
 			{
-				skill = new SkillColorChangeEx(skillID, imageID, elementID, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate);
+				skill = new SkillColorChangeEx(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate);
 			}
 			else if (prog_id == "gemStatusChange")
 			{
-				skill = new SkillGemStatusChange(skillID, imageID, elementID, ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type);
+				skill = new SkillGemStatusChange(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type);
 			}
 			else if (prog_id == "guardNR")
 			{
@@ -403,7 +403,7 @@ public class DiverObject : MonoBehaviour
 				{
 					isCounterAttack = true;
 				}
-				skill = new SkillCounter(skillID, imageID, elementID, ElementUtil.elements(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), ElementUtil.element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f, isCounterAttack);
+				skill = new SkillCounter(skillID, imageID, elementID, ElementUtil.elements(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].src_color), ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dst_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f, isCounterAttack);
 			}
 			else if (prog_id == "allBreak")
 			{

@@ -271,7 +271,7 @@ public class EnemyAttackBlockBomb : EnemyAttack, ITurnQuick {
 		if( block.Test(
 			BlockObject.BLOCK_STATUS.BLOCK_DELETE|
 			BlockObject.BLOCK_STATUS.BLOCK_ORBIT|
-			BlockObject.BLOCK_STATUS.BLOCK_MOVEMENT
+			BlockObject.BLOCK_STATUS.BLOCK_MOVE
 			) ) {
 			return;
 		}

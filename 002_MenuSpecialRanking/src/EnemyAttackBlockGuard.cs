@@ -81,7 +81,7 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 				BlockObject.BLOCK_STATUS.BLOCK_DELETE |
 					BlockObject.BLOCK_STATUS.BLOCK_ORBIT |
 					BlockObject.BLOCK_STATUS.BLOCK_LOCK |
-					BlockObject.BLOCK_STATUS.BLOCK_MOVEMENT |
+					BlockObject.BLOCK_STATUS.BLOCK_MOVE |
 					BlockObject.BLOCK_STATUS.STEALTH)) {
 				return;
 			}

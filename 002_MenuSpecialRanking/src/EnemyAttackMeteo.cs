@@ -145,8 +145,8 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
 	
 	public override void Reset()
 	{
-		for(int x=0; x<GameFieldParam.MaxX; ++x)
-			for(int y=0; y<GameFieldParam.MaxY; ++y)
+		for(int x=0; x<GameFieldParam.PUZZLE_GRID_MAX_X; ++x)
+			for(int y=0; y<GameFieldParam.PUZZLE_GRID_MAX_Y; ++y)
 				Reset(x, y, ELEMENT.PURPLE);
 	}
 
@@ -286,7 +286,7 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
 		}
 		
 		wb.CreateWitchBreathe( param.Px, param.Py, param.WitchBreathDamage, param.Element, param.WitchBreatheBlastCount );
-		if( param.Py+1 <= GameFieldParam.MaxY-1 )
+		if( param.Py+1 <= GameFieldParam.PUZZLE_GRID_MAX_Y-1 )
 		{
 			wb.CreateWitchBreathe( param.Px, param.Py+1, param.WitchBreathDamage, param.Element, param.WitchBreatheBlastCount );
 		}
@@ -296,7 +296,7 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
 			wb.CreateWitchBreathe( param.Px, param.Py-1, param.WitchBreathDamage, param.Element, param.WitchBreatheBlastCount );
 		}
 		
-		if( param.Px+1 <= GameFieldParam.MaxX-1 )
+		if( param.Px+1 <= GameFieldParam.PUZZLE_GRID_MAX_X-1 )
 		{
 			wb.CreateWitchBreathe( param.Px+1, param.Py, param.WitchBreathDamage, param.Element, param.WitchBreatheBlastCount );
 		}

@@ -244,7 +244,7 @@ public class EnemyAttackPoison : EnemyAttack
 		BlockObject obj = getBlock(x, y);
 
 		// 主回線・演出・ゲートは無視
-		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIX | BlockObject.BLOCK_STATUS.BLOCK_ANIM |
+		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIXED | BlockObject.BLOCK_STATUS.BLOCK_ANIM |
 					BlockObject.BLOCK_STATUS.BLOCK_GATE))
 		{
 			return;

@@ -53,7 +53,7 @@ public class EnemyAttackSealGoddess : EnemyAttack
 	public override bool UpdateField()
 	{
 		DiverManager diverManager = SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager;
-		if ((diverManager.playerCondition & DiverManager.PlayerCondition.SealGoddess) != 0)
+		if (diverManager.IsCondition(DiverManager.PlayerCondition.SealGoddess))
 		{
 			// 女神封印状態中は残りターン数を減らす。
 			this.sealTurn--;

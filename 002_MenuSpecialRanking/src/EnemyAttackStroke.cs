@@ -53,7 +53,7 @@ public class EnemyAttackStroke : EnemyAttack
 		BlockObject obj = getBlock(x, y);
 
 		// すでに敵attackがかかっていれば保留
-		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIX | BlockObject.BLOCK_STATUS.BLOCK_ANIM))
+		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIXED | BlockObject.BLOCK_STATUS.BLOCK_ANIM))
 			return;
 
 		// そのほかエフェクトがかかっていれば保留

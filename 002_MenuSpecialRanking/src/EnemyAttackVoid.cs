@@ -225,7 +225,7 @@ public class EnemyAttackVoid : EnemyAttack
 		BlockObject obj = getBlock(x, y);
 		
 		// 攻撃中・固定・全消しした列はエラー
-		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIX | BlockObject.BLOCK_STATUS.BLOCK_ANIM))
+		if(obj.Test(BlockObject.BLOCK_STATUS.BLOCK_FIXED | BlockObject.BLOCK_STATUS.BLOCK_ANIM))
 		{
 			return;
 		}

@@ -76,7 +76,7 @@ public class ForceUpdateCheck : SingletonMonoBehaviour<ForceUpdateCheck>
 		var msg = SingletonMonoBehaviour<MessageData>.Instance;
 		MenuUtil.LabelText(popup, "pos/txt", msg.Get("menu", "sc_update_f"));
 		MenuUtil.LabelText(popup, "pos/title_txt", msg.Get("menu", "sc_patch_update"));
-		MenuUtil.SetBool(popup, null,"switch");
+		MenuUtil.SetBool(popup, null,"switch", true);
 		
 		ButtonObject okBtn = popup.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 		okBtn.callBack = (i,v) =>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 using System;
 using System.Collections.Generic;
-using DiversData;
+using static DiversData;
 using Starfish.ReceiveServerData;
 using RailMap;
 

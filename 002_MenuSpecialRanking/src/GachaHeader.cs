@@ -10,6 +10,7 @@ public class GachaHeader : MonoBehaviour {
 		[Alias("tabs/pos/tab_rare/image_active")]		Rare = 0,
 		[Alias("tabs/pos/tab_normal/image_active")]		Normal = 1,
 		[Alias("tabs/pos/tab_ticket/image_active")]		Ticket = 2,
+		[Alias("tabs/pos/tab_rare/image_active")]		Premium = Rare,
 	}
 
 	Tabs curTab;

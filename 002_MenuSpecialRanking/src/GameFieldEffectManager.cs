@@ -116,7 +116,7 @@ public class GameFieldEffectManager : SingletonMonoBehaviour<GameFieldEffectMana
     /// <summary>
     /// Returns null when the prefab for this ID and element is unset.
     /// </summary>
-    public GameObject CreateEffect(EFFECT_ID EffectId, Vector3? StartPos = null, ELEMENT Element = ELEMENT.water)
+    public GameObject CreateEffect(EFFECT_ID EffectId, Vector3? StartPos = null, ELEMENT Element = ELEMENT.BLUE)
     {
         GameObject res = null;
         GameObject effect = null;
@@ -153,7 +153,7 @@ public class GameFieldEffectManager : SingletonMonoBehaviour<GameFieldEffectMana
     /// Assumes the prefab exists and carries PtclMoveTarget; if CreateEffect returns null, the
     /// GetComponent call throws.
     /// </summary>
-    public PtclMoveTarget CreateEffectToTarget(EFFECT_ID EffectId, Vector3 StartPos, Vector3 TargetPos, ELEMENT Element = ELEMENT.water, Action FinishCallback = null)
+    public PtclMoveTarget CreateEffectToTarget(EFFECT_ID EffectId, Vector3 StartPos, Vector3 TargetPos, ELEMENT Element = ELEMENT.BLUE, Action FinishCallback = null)
     {
         GameObject effect = CreateEffect(EffectId, StartPos, Element);
         PtclMoveTarget ptcl = effect.GetComponent<PtclMoveTarget>();

@@ -2384,7 +2384,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
 
                                     ELEMENT SetupedGoddessElement = goddessManager.IsGoddessExist() ? GetNowSetGoddessElement() : ELEMENT.NONE;
 
-                                    for (DiverObject.ELEMENT_TYPE type = DiverObject.ELEMENT_TYPE.MAIN; type < DiverObject.ELEMENT_TYPE.NUM; ++type)
+                                    for (DiverObject.ELEMENT_TYPE type = DiverObject.ELEMENT_TYPE.MAIN; type < DiverObject.ELEMENT_TYPE.MAX; ++type)
                                     {
                                         List<int> el;
                                         if (type == DiverObject.ELEMENT_TYPE.MAIN)
@@ -2560,7 +2560,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
                 }
 
                 // 今回行うダメージ
-                ATTACK_TYPE attackType = (ATTACK_TYPE)((GameStatus == GAME_STATUS.BLOCK_ATTACK) ? ATTACK_TYPE.NORMAL : ATTACK_TYPE.NORMAL_2);
+                ATTACK_TYPE attackType = (ATTACK_TYPE)((GameStatus == GAME_STATUS.BLOCK_ATTACK) ? ATTACK_TYPE.NORMAL : ATTACK_TYPE.SKILL);
                 // ターゲットをセット
                 enemy_manager.GetTargetEnemyEstimateBegin();
 
@@ -4155,7 +4155,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
         }
     }
     // ゲームイベント
-    public void SetEvent(callbackEvent cbe, int param, int delayCount, bool seqStop)
+    public void SetEvent(callbackEvent cbe, int param, int delayCount, bool seqStop = true)
     {
         if (delayCount > 0)
         {

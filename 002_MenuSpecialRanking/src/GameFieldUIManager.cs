@@ -232,7 +232,7 @@ public class GameFieldUIManager : GameFieldManager<GameFieldUIManager>
 
 		string	titleTip	= null;
 		string	infoTip		= null;
-		SingletonMonoBehaviour<MenuSystem>.Instance.tips.GetTipsGameOver( out titleTip, out infoTip );
+		SingletonMonoBehaviour<MenuSystem>.Instance.tips.GetTipsGameOver( ref titleTip, ref infoTip );
 
 		popup.SetText( titleTip, infoTip );
 		// This variant leaves the popup open after a press, so the caller decides when to close

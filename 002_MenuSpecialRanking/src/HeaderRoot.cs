@@ -113,7 +113,7 @@ public class HeaderRoot : MonoBehaviour {
 	
 	public void OnClickButtonCrown() {
 		int num = (int)SaveData.Data.TotalStars;
-		Menu.MenuSubRoot.OpenPopup(MenuSubRoot.POPUP_ID.WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + num, true);
+		Menu.MenuSubRoot.OpenPopup(Menu.MenuSubRoot.POPUP_ID.WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + num, true);
 		
         // The webview popup is looked up as a sibling of the current popup object by its clone
         // name, so this relies on OpenPopup having created it already.

@@ -57,4 +57,9 @@ public class JsonMapper
 	{
 		return LitJson.JsonMapper.ToJson(obj);
 	}
+
+	public static void RegisterImporter<TJson, TValue>(ImporterFunc<TJson, TValue> importer)
+	{
+		LitJson.JsonMapper.RegisterImporter<TJson, TValue>(importer);
+	}
 }

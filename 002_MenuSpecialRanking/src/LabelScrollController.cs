@@ -160,7 +160,7 @@ public class LabelScrollController : MonoBehaviour {
 	}
 	
 	//画面２のスクロール時動作指定
-	public void SetAnother(LabelScrollController lsc, bool bAfter) {
+	public void SetAnother(LabelScrollController lsc, bool bAfter = false) {
 		// 画面1の文字列が画面３より Ｘ座標で求めて上にずれ上がったタイミングで画面３出現
 		another = lsc;
 		this.bAfter = bAfter;

@@ -114,7 +114,7 @@ public class MenuDCShopRoot : MonoBehaviour
     private int ageLimit = -1;
     private UITable table;
 
-    private Balance myBalance = null;
+    private Balance myBalance;
 
     private List<Product> products = null;
 

@@ -405,7 +405,7 @@ public class MenuDataTransferRoot : MonoBehaviour
 
 		if( tag == "back_to_menu" )
 		{
-			Menu.MenuSubRoot.ChangeMenu( Menu.TOP_PARTS_ID.OPTION, false, 20.0f );
+			Menu.MenuSubRoot.ChangeMenu( Menu.TOP_PARTS_ID.OPTION, false, 20 );
 			Seq= (int)SEQ.END;
 			SubSeq = 0;
 		}

@@ -16,6 +16,7 @@ public class MenuDiverInfo : MonoBehaviour {
 		Leader,
 		Cooperator
 	};
+	public enum MODE { NONE = (int)Type.None }
 
 	[SerializeField]
 	private GameObject _rootObject;

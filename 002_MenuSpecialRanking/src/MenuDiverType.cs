@@ -9,4 +9,6 @@ public enum MenuDiverType {
 	/// </summary>
 	[Alias("logo_diverlist")]
 	list,
+	[Alias("logo_powerup")] BASE_SELECT = Powerup,
+	[Alias("parameter_alpha_text")] PARAM_SELECT = Parameter,
 }

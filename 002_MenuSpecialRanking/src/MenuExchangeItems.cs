@@ -151,7 +151,7 @@ public class MenuExchangeItems : MonoBehaviour
 
 	public void OnBackButton(int idx, int param)
 	{
-		Menu.MenuSubRoot.ChangeMenu(1, is_in_ : false, a_sub_ : 20);
+		Menu.MenuSubRoot.ChangeMenu(1, false, 20);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( "Result", (int)SoundManager.RESULT.EFFECT_CURSOR_CANCEL );
 	}
 	

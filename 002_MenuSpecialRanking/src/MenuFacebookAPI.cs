@@ -38,7 +38,24 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 		FRIEND_LIST = 5,
 		GET_MY_PROFILE = 6,
 		END = 7,
+		URL_AUTH = LOGIN,
+		CAHNGE_ICON_IMAGE = FRIEND_LIST,
+		GET_PROFILE = GET_MY_PROFILE,
 	};
+
+	// ERROR_ID values as the login screens name them.
+	public enum FB_ERROR_ID
+	{
+		NETWORK_ERROR = (int)ERROR_ID.NETWORK_ERROR,
+		LOGIN_FAIL = (int)ERROR_ID.LOGIN_INVALID_PFUID_ERROR,
+		CANCEL = (int)ERROR_ID.LOGIN_TIMEOUT,
+	};
+
+	// FB_SEQ values passed as int to Request / IsError.
+	public static class Status
+	{
+		public const int LOGIN = (int)FB_SEQ.LOGIN, FRIEND_LIST = (int)FB_SEQ.INVITE_LIST, INVITE_FRIEND = (int)FB_SEQ.INVITE_REQUEST, GET_FRIEND_LIST2 = (int)FB_SEQ.FRIEND_LIST;
+	}
 
 	private int status;
 	private List<RequestParam> requestList = new List<RequestParam>();

@@ -821,7 +821,7 @@ public class MenuFormationRoot : MonoBehaviour {
 			}
 		} else {
 			//SortFilterをリーダーにあるパラメータに固定
-			SingletonMonoBehaviour<MenuDiverInventory>.Instance.ElementSortFilter = ((int)GameFieldObject.ElementalType.Heat).ToString();
+			SingletonMonoBehaviour<MenuDiverInventory>.Instance.ElementSortFilter = ((int)FILTER_ELEMENT.RED).ToString();
 			
 			MenuDiverSelect.setPageTitle(MenuDiverType.Leader);
 			MenuDiverSelect.hideSortButton();

@@ -285,7 +285,7 @@ public class MenuInviteCodeInputRoot : MonoBehaviour {
 			GameObject __clone = NGUITools.AddChild( pt, Resources.Load( "menu/menu_common/faceicon_for_list_simple" ) as GameObject );
 			if ( __clone != null ) {
 				// The image id is padded to four digits, so image_id 7 loads "chF_0007.png".
-				MenuUtil.TextureASync( __clone, "faceicon", "chF_" + string.Format( "{0:D4}", divdata.image_id ), (Texture)null, ".png" );
+				MenuUtil.TextureASync( __clone, "faceicon", "chF_" + string.Format( "{0:D4}", divdata.image_id ), null, ".png" );
 				MenuUtil.SpriteName( __clone, "atb_icon", "atb_icon_48_" + ElementUtil.Suffix( (ELEMENT)divdata.attribution ) );
 				MenuUtil.SpriteName( __clone, "atb_frame", "atb_frame_" + ElementUtil.Suffix( (ELEMENT)divdata.attribution ) );
 				MenuUtil.SpriteName( __clone, "rare_frame", "party_faceicon_frame_" + MenuFaceIcon.GetFaceIconRareSuffix( divdata.rarity ) );

@@ -259,7 +259,7 @@ public class MenuMenuSelect : MonoBehaviour
             yield return null;
         }
 
-        PopupParts popupParts = Menu.MenuSubRoot.OpenPopup((int)MENU_POPUP_ID.GENERIC02, message: null, updateSize: false);
+        PopupParts popupParts = Menu.MenuSubRoot.OpenPopup((int)MENU_POPUP_ID.GENERIC02, null, false);
         if (popupParts == null)
         {
             yield break;

@@ -446,7 +446,7 @@ public class MenuPowerUpRoot : MonoBehaviour
 					isErr = true;
 					SaveData.DiverInfo base_diverInfo = SaveData.GetDiverInfoIndex(getDiversID());
 					DiversData.DiverData diver_data_base = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[base_diverInfo.DiverID];
-					int[] overlap_ids = diver_data_base.overlap_reinforce_card_ids;
+					List<int> overlap_ids = diver_data_base.overlap_reinforce_card_ids;
 					if(overlap_ids != null)
 					{
 						foreach(int c in overlap_ids)

@@ -1732,8 +1732,8 @@ public class MenuScoreRankingRoot : MonoBehaviour
 					
 					DiversData.DiverData d = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[item.item_id];
 					
-					GameObject pos = rankObject.transform.Find(item_pos + "/faceicon_pos").gameObject;
-					GameObject faceiconObj = NGUITools.AddChild(pos, Resources.Load("menu/menu_common/faceicon_for_list_simple") as GameObject);
+					GameObject iconPos = rankObject.transform.Find(item_pos + "/faceicon_pos").gameObject;
+					GameObject faceiconObj = NGUITools.AddChild(iconPos, Resources.Load("menu/menu_common/faceicon_for_list_simple") as GameObject);
 					
 					if(faceiconObj != null){
 						MenuUtil.TextureASync(faceiconObj, "faceicon","chF_" + string.Format("{0:D4}",d.image_id), null, ".png");						

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using MapData;
+using static MapData;
 using RailMap;
 
 using UnityEngine;

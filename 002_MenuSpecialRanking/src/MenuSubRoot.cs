@@ -65,6 +65,26 @@ public class MenuSubRoot : MonoBehaviour
     [HideInInspector]
     public bool isWebViewSpecial = false; //ランキング後のWebView押下フラグ
 
+    // Screen ids (SUB_MENU) and popup ids (POPUP values) under the names some screens use.
+    public enum MainGUIType
+    {
+        PARTY = (int)SUB_MENU.PARTY_SELECT,
+        EVOLVE = (int)SUB_MENU.EVOLVE_BASE_SELECT,
+        EVOLVE_CHECK = (int)SUB_MENU.EVOLVE_CHECK,
+        EVOLVE_DETAIL = (int)SUB_MENU.EVOLVE_DETAIL,
+        EVOLVE_EVENT = (int)SUB_MENU.EVOLVE_EVENT,
+        EVOLVE_RESULT = (int)SUB_MENU.EVOLVE_RESULT,
+    }
+    public enum PopupID { DIVER_SORT = 1, POPUP_1BTN = 4, POPUP_2BTN = 5 }
+    public static class POPUP_KIND { public const int COMMON_POPUP_1BTN = 4, WINDOW_SUB_WEBVIEW_CLOSE = 11, WINDOW_DRIVER_WEBVIEW = 11; }
+    // Read through the instance (Menu.MenuSubRoot.POPUP.X). PARENT_ID.INFO is passed as the wait.
+    public class PopupTable { public readonly int COMMON_ERROR_1BTN = 4, COMMON_POPUP_1_BTN = 4, COMMON_INFO_WEBVIEW = 11, WEBVIEW = 11; }
+    public class ParentTable { public readonly int OPTION = (int)SUB_MENU.MENU_SELECT, INFO = 20; }
+    public readonly PopupTable POPUP = new PopupTable(), POPUP_ID = new PopupTable();
+    public readonly ParentTable PARENT_ID = new ParentTable(), SECOND_PARENT_ID = new ParentTable();
+    // Category bit of a battle diver (MenuUtil.isDiverCategory).
+    enum DIVER_CATEGORY { NORMAL = 1 }
+
     //================================================================
     // 内部変数
     //================================================================
@@ -325,6 +345,9 @@ public class MenuSubRoot : MonoBehaviour
         this.parameters = parameters;
     }
 
+    public void ChangeMenu(SUB_MENU tabID, bool bBackMenu, SUB_MENU from, Dictionary<string, System.Object> parameters) { prevTab = (int)from; ChangeMenu((int)tabID, bBackMenu, 20, parameters); }
+    public void ChangeMenu(MenuId.MENU_ID tabID, bool bBackMenu = false) { ChangeMenu((int)tabID, bBackMenu); }
+
     /// <summary>
     /// 開いているメニューを閉じる。遷移先がメニュー画面に戻る.
     /// </summary>
@@ -524,6 +547,7 @@ public class MenuSubRoot : MonoBehaviour
     {
         return MenuList.ContainsKey(tabID);
     }
+    public bool IsMenuTask(MenuId.MENU_ID tabID) { return IsMenuTask((int)tabID); }
 
     // inメニュー.
     // tabID1 : 移動先のメニューの番号

@@ -215,7 +215,7 @@ public class MenuUtil
 	//------------------------------------------------------------------------------
 	// 一定時間後削除
 	//------------------------------------------------------------------------------
-	public static void	DestroyObject( GameObject obj, int delayCount )
+	public static void	DestroyObject( GameObject obj, int delayCount = 0 )
 	{
 		deleteObject	dobj		= new deleteObject();
 		dobj.obj		= obj;

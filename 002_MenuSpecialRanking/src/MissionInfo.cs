@@ -56,6 +56,7 @@ public class MissionInfo
         None = 0,
         Cleared,
         Recieved,
+        IN_PROGRESS = None,
     }
 
     public enum Type
@@ -64,6 +65,7 @@ public class MissionInfo
         Daily,
         Term,
     }
+    public static class MissionType { public const Type NORMAL = Type.Normal; }
 
     public int missionId;
     public int missionDay;

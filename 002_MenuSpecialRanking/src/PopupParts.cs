@@ -11,12 +11,12 @@ public class PopupParts : MonoBehaviour {
     public UILabel m_title;
     public UILabel m_description; 
 	
-    public void SetText(string Title = "", string Description = ""){
+    public void SetText(string title = "", string message = ""){
         if(m_title != null){
-        m_title.text = Title;
+        m_title.text = title;
         }
         if(m_description != null){
-        m_description.text = Description;
+        m_description.text = message;
         }
     }
         

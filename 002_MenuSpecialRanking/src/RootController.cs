@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public class RootController : SingletonMonoBehaviour<RootController>
 {
+	// Menu screens (SUB_MENU) a finished stage returns to.
+	public enum ScreenType { QuestScene = (int)SUB_MENU.MAP_SELECT, RankingSelect = (int)SUB_MENU.MENU_SPECIAL_RANKING_ROOT, SubStoryScene = (int)SUB_MENU.MENU_SPECIAL_ROOT }
+
 	static readonly string prefab_timescale = "util/TimeScaleController";
 
 	// 各データへのアクセスポイントがほしい!!

@@ -118,6 +118,7 @@ public class SCAPI_Login : SCAPI_Base
 	[System.Serializable]
 	public class _gradeLevelUpRewardInfo
 	{
+		public enum ITEM_CATEGORY { GEM = 1, COIN = 2, GACHA_POINT = 3, DIVER = 4, ITEM = 5 }
 		public int gacha_point;		// 	プレゼント報酬数	（値：報酬がジェムの場合は0）integer
 		public int game_coin;		//	ゲームコイン報酬数 	（値：報酬がジェムの場合は0）integer
 		public int game_gem;		//	ゲームジェム報酬数 	（値：報酬がジェムの場合は0）integer

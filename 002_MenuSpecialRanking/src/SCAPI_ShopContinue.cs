@@ -49,18 +49,18 @@ public class SCAPI_ShopContinue : SCAPI_Base
 		string ext = string.Empty;
 		switch(param.SpecialStageType)
 		{
-		case GlobalParamObject.eSpecialStageType.Normal:
+		case (int)StageType.Normal:
 			// Normal stage: "1/stageNo/0", e.g. stage 12 gives "1/12/0".
 			ext = string.Format("1/{0}/0",param.stageNo);
 			break;
-		case GlobalParamObject.eSpecialStageType.EventFroper:
+		case (int)StageType.Week:
 			// These event stage types send the stage id before the master id.
 			ext = string.Format("3/{0}/{1}",param.EventStageID,param.EventMasterID);
 			break;
-		case GlobalParamObject.eSpecialStageType.EventNormal:
+		case (int)StageType.Term:
 			ext = string.Format("2/{0}/{1}",param.EventStageID,param.EventMasterID);
 			break;
-		case GlobalParamObject.eSpecialStageType.EventTutorial:
+		case (int)StageType.Substory:
 			// The tutorial suffix puts the master id first, the reverse of the other event types.
 			ext = string.Format("4/{0}/{1}",param.EventMasterID,param.EventStageID);
 			break;

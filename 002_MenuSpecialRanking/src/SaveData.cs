@@ -574,7 +574,8 @@ public class SaveData
         NONE    = 0,       ///  なし
         OPEN    = 1 << 0,  ///  OPENフラグ
         NEW     = 1 << 1,       ///  NEWフラグ
-        CHECK   = 1 << 2        ///  CHECKフラグ
+        CHECK   = 1 << 2,       ///  CHECKフラグ
+        CLEAR   = OPEN | CHECK, ///  クリア済み
     }
     ///ロード処理
     public static void Load()

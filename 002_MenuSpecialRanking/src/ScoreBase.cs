@@ -192,7 +192,7 @@ public class ScoreBase
 		{
 			DiverObject dO = diver_manager.Diver(i);
 
-			if( dO.Type == DiverObject.TYPE.NORMAL || dO.Type == DiverObject.TYPE.LEADER )
+			if( dO.Type == DiverObject.TYPE.MEMBER || dO.Type == DiverObject.TYPE.LEADER )
 			{
 				// Rarity is counted from 1 so a zero-rarity diver still adds to the average.
 				rarity += ( dO.Rarity + 1 );

@@ -641,6 +641,11 @@ public class Skill
 	{
 	}
 
+	protected void DebugLog(string message)
+	{
+		Debug.Log(message);
+	}
+
 	protected void Wait(int frame)
 	{
 		SingletonMonoBehaviour<GameSystem>.Instance.field.SetEvent(null, 0, frame);
@@ -657,7 +662,7 @@ public class Skill
 			string[] tmp = str.Split('&');
 			foreach (string elem in tmp)
 			{
-				ELEMENT e = ElementUtil.element(elem);
+				ELEMENT e = ElementUtil.Element(elem);
 				if (!elementList.Contains(e))
 				{
 					elementList.Add(e);

@@ -163,7 +163,7 @@ public class SkillColorChange : Skill {
 		case ELEMENT.ENEMY_SP:
 			// 攻撃範囲の書き換え
 			eam = SingletonMonoBehaviour<GameSystem>.Instance.enemy_atk_manager;
-			EnemyAttackWitchBreathe atkSP = (EnemyAttackWitchBreathe)eam.eatkLists[(int)ATTACK_TYPE.BREATHE];
+			EnemyAttackWitchBreathe atkSP = (EnemyAttackWitchBreathe)eam.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.FIRE_BOMB];
 			atkSP.Reset(x,y,dst);
 			b_change = true;
 			break;

@@ -80,7 +80,7 @@ public class SkillCounter : Skill
 	/// </summary>
 	public override int Guard(ELEMENT element, int dmg)
 	{
-		if (this.counterNum > 0 && ElementUtil.Contain(this.elems, element))
+		if (this.counterNum > 0 && this.elems.Contains(element))
 		{
 			counter_dmg = (int)(dmg * this.counter_rate);
 			counter_elem = element;

@@ -76,7 +76,7 @@ public class SkillGuard : Skill
 	{
 		// Each guarded hit uses one charge; unlisted elements and hits after the charges run out
 		// pass through at full damage.
-		if( 0 < counterNum && elems.Contain( element ) ){
+		if( 0 < counterNum && elems.Contains( element ) ){
 			counterNum--;
 			if( counterNum <= 0 ){
 				MenuUtil.SetBool( effect, null, "switch", false );

@@ -125,7 +125,7 @@ public class SkillRectColorChange : Skill
             }
 
             if (bSE) {
-                playConvertSE(ElementID == (int)ELEMENT.BREAK);
+                playConvertSE(ElementID == (int)ELEMENT.PURPLE);
             }
 
             releaseSelBlock();

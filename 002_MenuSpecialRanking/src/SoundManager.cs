@@ -22,6 +22,13 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 
 		MAX
 	};
+
+	public enum RESULT { EFFECT_CURSOR_DECIDE = 0, EFFECT_CURSOR_CANCEL }
+	// BGM track indexes for PlayBGM(int).
+	public static class BGM { public const int TITLE = 0, MainMenu = 1; }
+	public static class eBGM { public const int D_2 = 3; }
+	public enum BGM_DIR { BGM_DIR_COMMON }
+	public enum BGM_NAME { BGM_RAIL = 1 }
 	
 	private const float Volume_BGM_Default = 0.25f;
 	private const float Volume_SE_Default = 0.22f;
@@ -471,6 +478,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		BgmReqList.Add( req );
 	}
 
+	public void PlayBGM( BGM_DIR dir, BGM_NAME name ) { PlayBGM( (int)name, 30 ); }
+
 	public void PlayBGM( int index ) {
 		PlayBGM( index, BGM_CONNECT.FADE, null, 0, null);
 	}
@@ -479,7 +488,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		PlayBGM( index, BGM_CONNECT.FADE, null, 0, onPlayEnd);
 	}
 
-	public bool PlayBGM( int index, BGM_CONNECT con, callbackPlay cb, int cbParam, System.Action onPlayEnd = null ) {
+	public bool PlayBGM( int index, BGM_CONNECT con, callbackPlay cb = null, int cbParam = 0, System.Action onPlayEnd = null ) {
 		if( !srcList.ContainsKey( "bgm" ) ) {
 			return false;
 		}

@@ -30,6 +30,13 @@ public class TrapUtil
     CANNON_COLOR_CHANGE,
     METEO,
     BLACKHOLE,
+    TRAP_NONE = NONE,
+    // 宝箱 (ドロップの種類)
+    TRAP_BOX1 = 0,
+    TRAP_BOX2,
+    TRAP_BOX3,
+    TRAP_BOX4,
+    TRAP_CLEAR_BOX = 10,
   }
 
   public TrapUtil() { }

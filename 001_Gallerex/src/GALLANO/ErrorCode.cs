@@ -37,7 +37,7 @@ public class Crypt
 
         rijndael.BlockSize   = 128;
         rijndael.KeySize     = 128;
-        rijndael.Padding     = System.Security.Cryptography.PaddingMode.Zeros;
+        rijndael.Padding     = System.Security.Cryptography.PaddingMode.PKCS7;
         rijndael.Mode        = System.Security.Cryptography.CipherMode.CBC;
         rijndael.Key         = System.Text.Encoding.UTF8.GetBytes(AesKey);
         rijndael.IV          = System.Text.Encoding.UTF8.GetBytes(AesIV);
@@ -50,8 +50,9 @@ public class Crypt
                                decryptor, 
                                System.Security.Cryptography.CryptoStreamMode.Read);
 
-        decryptStream.Read(data, 0, data.Length);
-        return System.Text.Encoding.UTF8.GetString(data);
+        int length = 0, read;
+        while ((read = decryptStream.Read(data, length, data.Length - length)) > 0) length += read;
+        return System.Text.Encoding.UTF8.GetString(data, 0, length);
     }
 }
 namespace Gallerex.GALLANO {

@@ -751,7 +751,7 @@ namespace MenuSpecialRanking {
             stageInfo.stage_name = rankingData.stage_name;
             stageInfo.use_ap = rankingData.use_ap;
             stageInfo.continue_cost = rankingData.continue_cost;
-            stageInfo.stage_attribution = ElementUtil.element(rankingData.ranking_type_attribution);
+            stageInfo.stage_attribution = ElementUtil.Element(rankingData.ranking_type_attribution);
             Dictionary<string, object> strs = new Dictionary<string, object>() {
                 { "CahcedDataStack", this.cachedData },
                 { "RankindDetailData", this.myData },

@@ -223,8 +223,8 @@ namespace MenuSpecialRanking
 						}
 						else if (rewardCount >= MAX_REWARD_COUNT)
 						{
-							var firstPrize = prizes.First();
-							Debug.LogError(string.Format(message.Get("error", "ranking_reward_02"), firstPrize.ranking_start, firstPrize.ranking_end, rewardCount));
+							var overPrize = prizes.First();
+							Debug.LogError(string.Format(message.Get("error", "ranking_reward_02"), overPrize.ranking_start, overPrize.ranking_end, rewardCount));
 							return null;
 						}
 

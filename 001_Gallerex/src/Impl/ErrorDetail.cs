@@ -1,0 +1,11 @@
+namespace Gallerex.Impl
+{
+	public class ErrorDetail
+	{
+		public long Code;
+		public long ExCode;
+		public long InCode;
+		public string Message;
+		public string Detail;
+	}
+}

@@ -1,0 +1,5 @@
+namespace MenuSpecialRanking
+{
+    // ranking_type of a ranking (the numbers of RankingType).
+    public enum RANKING_TYPE { COMPLETE = (int)RankingType.EIGHTEEN, ELEMENT = (int)RankingType.ELEMENT }
+}

@@ -1,0 +1,4 @@
+public class SCAPI
+{
+	public const int ERROR_OK = 1;
+}

@@ -1,0 +1,2 @@
+// Index of the "Result" sound tag.
+public enum SELECT_SOUND { DECIDE = 0, CENCEL = 1 }

@@ -1,0 +1,4 @@
+public static class SOUND_BGM
+{
+	public const int MENU = 1;
+}

@@ -1,0 +1,146 @@
+// Stand-in for the Unity player's start: starts the server stand-in, sets the engine's settings, loads a scene
+// and runs frames from typed commands: dotnet run --project stubs/Player -- [SCENE] [--server URL]
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	static class Program
+	{
+		static int Main(string[] args)
+		{
+			string scene = "MpLogo", serverUrl = null;
+			for (int i = 0; i < args.Length; i++) {
+				if (args[i] == "--server" && i + 1 < args.Length) serverUrl = args[++i];
+				else scene = args[i];
+			}
+			string root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory);
+			StandInServer server = null;
+			if (serverUrl == null) {
+				string data = root != null ? Path.Combine(root, "stubs", "Server", "data") : Path.Combine(AppContext.BaseDirectory, "data");
+				int port = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_PORT"), out int p) ? p : 8780;
+				server = new StandInServer(data, port).Start();
+				serverUrl = server.Url;
+				Console.WriteLine("server " + serverUrl + " (" + data + ")");
+			}
+			Environment.SetEnvironmentVariable("GAME_SERVER", serverUrl);
+			if (root != null) EngineLoop.ResourcesPath = Path.Combine(root, "002_MenuSpecialRanking", "Resources");
+			EngineLoop.HostMap["sandbox.api.example:83"] = new Uri(serverUrl).Authority;
+			// The game's assembly must be loaded before the scene's component names are looked up.
+			Console.WriteLine("game " + typeof(SingletonMonoBehaviour<>).Assembly.GetName().Name);
+
+			SceneManager.LoadScene(scene);
+			string line = Console.ReadLine();
+			if (line == null) {
+				Run("wait");
+				Run("dump");
+			}
+			for (; line != null && !EngineLoop.QuitRequested; line = Console.ReadLine()) {
+				try {
+					if (!Run(line.Trim())) break;
+				} catch (Exception e) {
+					Console.WriteLine("error: " + e.Message);
+				}
+			}
+			if (EngineLoop.QuitRequested) Console.WriteLine("quit");
+			server?.Dispose();
+			return 0;
+		}
+
+		static string FindRoot(string dir)
+		{
+			for (; dir != null; dir = Path.GetDirectoryName(dir))
+				if (File.Exists(Path.Combine(dir, "Game.sln"))) return dir;
+			return null;
+		}
+
+		// One command; false ends the program.
+		static bool Run(string line)
+		{
+			string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0) return true;
+			string arg = parts.Length > 1 ? parts[1].Trim() : null;
+			switch (parts[0]) {
+			case "frames":
+				EngineLoop.Frames(arg != null ? int.Parse(arg) : 1);
+				Console.WriteLine("frame " + EngineLoop.FrameCount);
+				break;
+			case "wait":
+				bool idle = EngineLoop.WaitIdle();
+				Console.WriteLine((idle ? "idle" : "busy") + " at frame " + EngineLoop.FrameCount);
+				break;
+			case "dump":
+				Dump(arg);
+				break;
+			case "click": {
+				string[] a = (arg ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				GameObject go = a.Length > 0 ? GameObject.Find(a[0]) : null;
+				if (go == null) Console.WriteLine("not found: " + arg);
+				else go.SendMessage(a.Length > 1 ? a[1] : "OnClick");
+				break;
+			}
+			case "key":
+				if (Enum.TryParse(arg, true, out KeyCode key)) EngineLoop.PressKey(key);
+				else Console.WriteLine("unknown key: " + arg);
+				break;
+			case "keyboard":
+				EngineLoop.KeyboardText = arg ?? "";
+				break;
+			case "scene":
+				SceneManager.LoadScene(arg);
+				Console.WriteLine("scene " + Application.loadedLevelName);
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("unknown command: " + line);
+				break;
+			}
+			return true;
+		}
+
+		// Each object's path, whether it is active, and what its widgets show.
+		static void Dump(string path)
+		{
+			foreach (Transform t in EngineLoop.roots.ToArray()) Dump(t, t.gameObject.name, path);
+		}
+
+		static void Dump(Transform t, string p, string under)
+		{
+			bool inside = under == null || p == under || p.EndsWith("/" + under) || p.StartsWith(under + "/") || p.Contains("/" + under + "/");
+			if (inside) Console.WriteLine(p + (t.gameObject.activeSelf ? " [on]" : " [off]") + Widgets(t.gameObject));
+			for (int i = 0; i < t.childCount; i++) {
+				Transform c = t.GetChild(i);
+				Dump(c, p + "/" + c.gameObject.name, under);
+			}
+		}
+
+		static string Widgets(GameObject go)
+		{
+			string s = "";
+			foreach (Component c in go.GetComponents<Component>())
+				for (Type type = c.GetType(); type != null; type = type.BaseType) {
+					string member = type.Name switch { "UILabel" => "text", "UISprite" => "spriteName", "UITexture" => "mainTexture", _ => null };
+					if (member == null) continue;
+					object v = Get(c, type, member);
+					if (v is UnityEngine.Object o) v = o ? o.name : null;
+					s += " " + type.Name + "=" + (v == null ? "null" : "\"" + v + "\"");
+					break;
+				}
+			return s;
+		}
+
+		static object Get(object target, Type type, string member)
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			PropertyInfo pi = type.GetProperty(member, all);
+			if (pi != null) return pi.GetValue(target);
+			return type.GetField(member, all)?.GetValue(target);
+		}
+	}
+}

@@ -1,0 +1,99 @@
+// Stand-in for the game's server and the publisher's platform API: a plain HTTP server on
+// 127.0.0.1 that answers every request by the JSON file under the data folder whose path matches
+// the longest leading part of the request path (the query and any SID@TOKEN segment left out).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Server
+{
+	public class StandInServer : IDisposable
+	{
+		public readonly string DataPath;
+		public readonly int Port;
+		public string Url { get { return "http://127.0.0.1:" + Port; } }
+		// What was asked, in order: "METHOD /path?query" and the body, for tests to check.
+		public readonly List<string> Requests = new List<string>();
+		public readonly List<string> Bodies = new List<string>();
+		HttpListener listener;
+
+		public StandInServer(string dataPath, int port = 0)
+		{
+			DataPath = dataPath;
+			Port = port > 0 ? port : FreePort();
+		}
+
+		static int FreePort()
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		public StandInServer Start()
+		{
+			listener = new HttpListener();
+			listener.Prefixes.Add(Url + "/");
+			listener.Start();
+			Task.Run(Loop);
+			return this;
+		}
+
+		async Task Loop()
+		{
+			while (listener != null && listener.IsListening) {
+				HttpListenerContext ctx;
+				try { ctx = await listener.GetContextAsync(); } catch { return; }
+				try { Answer(ctx); } catch { ctx.Response.Abort(); }
+			}
+		}
+
+		void Answer(HttpListenerContext ctx)
+		{
+			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+			lock (Requests) {
+				Requests.Add(ctx.Request.HttpMethod + " " + ctx.Request.RawUrl);
+				Bodies.Add(body);
+			}
+			byte[] reply = Find(ctx.Request.Url.AbsolutePath);
+			if (reply == null) {
+				ctx.Response.StatusCode = 404;
+				reply = Encoding.UTF8.GetBytes("{\"status\":\"ng\",\"error\":{\"code\":404}}");
+			}
+			ctx.Response.ContentType = "application/json";
+			ctx.Response.ContentLength64 = reply.Length;
+			ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+			ctx.Response.Close();
+		}
+
+		// The reply file for a path: the longest leading run of its segments that names a file.
+		public byte[] Find(string path)
+		{
+			string[] segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries)
+				.Select(Uri.UnescapeDataString).Where(s => !s.Contains('@')).ToArray();
+			for (int n = segments.Length; n > 0; n--) {
+				string file = Path.Combine(DataPath, Path.Combine(segments.Take(n).ToArray()) + ".json");
+				if (File.Exists(file)) {
+					return File.ReadAllBytes(file);
+				}
+			}
+			return null;
+		}
+
+		public void Dispose()
+		{
+			var l = listener;
+			listener = null;
+			if (l != null) {
+				l.Close();
+			}
+		}
+	}
+}
