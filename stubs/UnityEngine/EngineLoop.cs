@@ -142,6 +142,7 @@ namespace UnityEngine
 			keysNext.Clear();
 			FrameCount = 0;
 			Time.Reset();
+			Random.InitState(0);
 			Application.loadedLevelName = "";
 			OpenedURLs.Clear();
 			QuitRequested = false;
@@ -262,10 +263,9 @@ namespace UnityEngine
 
 		internal static Component Add(GameObject go, Type type, bool lifeCycle)
 		{
-			foreach (object a in type.GetCustomAttributes(true).Where(a => a.GetType().Name == "RequireComponent")) {
-				IEnumerable<object> values = a.GetType().GetFields().Select(f => f.GetValue(a)).Concat(a.GetType().GetProperties().Select(p => p.GetValue(a)));
-				foreach (Type req in values.OfType<Type>())
-					if (!req.IsAbstract && go.components.Find(req.IsInstanceOfType) == null) Add(go, req, lifeCycle);
+			foreach (RequireComponent a in type.GetCustomAttributes(typeof(RequireComponent), true)) {
+				Type req = a.m_Type0;
+				if (!req.IsAbstract && go.components.Find(req.IsInstanceOfType) == null) Add(go, req, lifeCycle);
 			}
 			Component c = Create(type);
 			if (c is null) return null;
