@@ -20,6 +20,7 @@ public class DCrypt {
 		aes.Padding = PaddingMode.PKCS7;
 		aes.Mode = CipherMode.CBC;
 		aes.Key = Encoding.UTF8.GetBytes(AesKey);
+		aes.IV = new byte[16];
 		ICryptoTransform encrypt = aes.CreateEncryptor();
 		MemoryStream ms = new MemoryStream();
 		CryptoStream cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Write);
@@ -43,12 +44,13 @@ public class DCrypt {
 		aes.Padding = PaddingMode.PKCS7;
 		aes.Mode = CipherMode.CBC;
 		aes.Key = Encoding.UTF8.GetBytes(AesKey);
+		aes.IV = new byte[16];
 		ICryptoTransform decrypt = aes.CreateDecryptor();
 		Byte[] cryptBytes = Convert.FromBase64String(cryptText);
 		Byte[] decryptBytes = new Byte[cryptBytes.Length];
 		MemoryStream ms = new MemoryStream(cryptBytes);
 		CryptoStream cs = new CryptoStream(ms, decrypt,CryptoStreamMode.Read);
-		int readLength = cs.Read(decryptBytes, 0, decryptBytes.Length);
+		int readLength = cs.ReadAtLeast(decryptBytes, decryptBytes.Length, false);
 		return Encoding.UTF8.GetString(decryptBytes, 0, readLength);
 	}
 }

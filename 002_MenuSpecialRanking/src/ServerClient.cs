@@ -276,9 +276,12 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	}
 
 	// The player's own data, once master data is loaded (divers before the parties that name
-	// them; the replies that need the stage tables last).
+	// them; the replies that need the stage tables last, after the tables themselves, which a
+	// fresh save does not have yet).
 	public void UserSequence()
 	{
+		Request(SEQ.GAME_DATA_STAGE);
+		Request(SEQ.GAME_DATA_STAGE_REWARD);
 		Request(SEQ.PLAYER_INFO);
 		Request(SEQ.DIVER_LIST);
 		Request(SEQ.DIVER_HISTORY);

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -30,7 +31,7 @@ namespace Player
 			}
 			Environment.SetEnvironmentVariable("GAME_SERVER", serverUrl);
 			if (root != null) EngineLoop.ResourcesPath = Path.Combine(root, "002_MenuSpecialRanking", "Resources");
-			EngineLoop.HostMap["sandbox.api.example:83"] = new Uri(serverUrl).Authority;
+			EngineLoop.HostMap["sandbox.api.example:83"] = EngineLoop.HostMap["cdn.game.example"] = new Uri(serverUrl).Authority;
 			// The game's assembly must be loaded before the scene's component names are looked up.
 			Console.WriteLine("game " + typeof(SingletonMonoBehaviour<>).Assembly.GetName().Name);
 
@@ -71,7 +72,7 @@ namespace Player
 				Console.WriteLine("frame " + EngineLoop.FrameCount);
 				break;
 			case "wait":
-				bool idle = EngineLoop.WaitIdle();
+				bool idle = Wait();
 				Console.WriteLine((idle ? "idle" : "busy") + " at frame " + EngineLoop.FrameCount);
 				break;
 			case "dump":
@@ -102,6 +103,18 @@ namespace Player
 				break;
 			}
 			return true;
+		}
+
+		// Frames until no WWW is in flight, the game's request queue is empty and no patch download runs
+		// (at most 600); the unzip runs on a thread, so those frames give it real time.
+		static bool Wait()
+		{
+			for (int i = 0; i < 600; i++) {
+				bool idle = EngineLoop.WaitIdle(1);
+				if (AssetFileManager.Instance != null && AssetFileManager.Instance.IsLoading()) Thread.Sleep(1);
+				else if (idle && !(ServerClient.Instance != null && ServerClient.Instance.IsBusy())) return true;
+			}
+			return false;
 		}
 
 		// Each object's path, whether it is active, and what its widgets show.

@@ -1,9 +1,12 @@
 // Stand-in for the game's server and the publisher's platform API: a plain HTTP server on
 // 127.0.0.1 that answers every request by the JSON file under the data folder whose path matches
-// the longest leading part of the request path (the query and any SID@TOKEN segment left out).
+// the longest leading part of the request path (the query and any SID@TOKEN segment left out);
+// a path naming a folder under data/patch/ (with or without .zip) gets that folder as a zip of its
+// files, each encrypted with the game's DCrypt, as the title's download expects.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -78,6 +81,8 @@ namespace Server
 		{
 			string[] segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries)
 				.Select(Uri.UnescapeDataString).Where(s => !s.Contains('@')).ToArray();
+			string patch = Path.ChangeExtension(Path.Combine(DataPath, Path.Combine(segments)), null);
+			if (segments.Length == 2 && segments[0] == "patch" && Directory.Exists(patch)) return Zip(patch);
 			for (int n = segments.Length; n > 0; n--) {
 				string file = Path.Combine(DataPath, Path.Combine(segments.Take(n).ToArray()) + ".json");
 				if (File.Exists(file)) {
@@ -85,6 +90,16 @@ namespace Server
 				}
 			}
 			return null;
+		}
+
+		static byte[] Zip(string folder)
+		{
+			var ms = new MemoryStream();
+			using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+				foreach (string file in Directory.GetFiles(folder))
+					using (var w = new StreamWriter(zip.CreateEntry(Path.GetFileName(file)).Open()))
+						w.Write(DCrypt.Encrypt(File.ReadAllText(file)));
+			return ms.ToArray();
 		}
 
 		public void Dispose()

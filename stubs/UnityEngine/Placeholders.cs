@@ -36,7 +36,8 @@ namespace UnityEngine
 			filling.Add(type);
 			try {
 				foreach (FieldInfo f in fields) {
-					if (f.GetValue(c) is not null) continue;
+					// An array of nulls only (a field initializer's size) counts as unset, like a null one.
+					if (f.GetValue(c) is Array a ? a.Cast<object>().Any(e => e is not null) : f.GetValue(c) is not null) continue;
 					Type ft = f.FieldType;
 					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft != ElementType(ft)) f.SetValue(c, Activator.CreateInstance(ft));
