@@ -15,6 +15,7 @@ namespace UnityEngine
 		{
 			public string name;
 			public List<Type> types = new List<Type>();
+			public Dictionary<string, int> arrays = new Dictionary<string, int>();
 		}
 		internal sealed class AnimRule
 		{
@@ -63,6 +64,11 @@ namespace UnityEngine
 				}
 				string[] names = rest.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				foreach (string n in names) {
+					// "field[N]": that array field of the root's components holds N blank children.
+					if (n.EndsWith("]")) {
+						e.arrays[n.Substring(0, n.IndexOf('['))] = int.Parse(n.Substring(n.IndexOf('[') + 1).TrimEnd(']'));
+						continue;
+					}
 					Type t = FindType(n);
 					if (t != null) e.types.Add(t);
 					else Debug.LogWarning("assets.txt: unknown component type " + n);
@@ -118,6 +124,7 @@ namespace UnityEngine
 			if (!prefabs.TryGetValue(path, out Entry e)) return null;
 			var go = new GameObject(e.name, null, true) { placeholder = true };
 			foreach (Type t in e.types) EngineLoop.Add(go, t, true);
+			foreach (var a in e.arrays) foreach (Component c in go.components.ToArray()) Placeholders.FillArray(c, a.Key, a.Value);
 			return go;
 		}
 

@@ -28,6 +28,23 @@ namespace UnityEngine
 			t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : t;
 		static bool IsObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
+		internal static void FillArray(Component c, string name, int n)
+		{
+			FieldInfo f = Fields(c.GetType()).FirstOrDefault(x => x.Name == name && x.FieldType.IsArray);
+			if (f != null) FillArray(c, f, n);
+		}
+
+		static void FillArray(Component c, FieldInfo f, int n)
+		{
+			Type et = f.FieldType.GetElementType();
+			Array a = Array.CreateInstance(et, n);
+			for (int i = 0; i < n; i++) {
+				var child = new GameObject(f.Name + i, c.go.transform, false) { placeholder = true };
+				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : child.GetComponent(et), i);
+			}
+			f.SetValue(c, a);
+		}
+
 		internal static void Fill(Component c)
 		{
 			Type type = c.GetType();
@@ -36,10 +53,11 @@ namespace UnityEngine
 			filling.Add(type);
 			try {
 				foreach (FieldInfo f in fields) {
-					// An array of nulls only (a field initializer's size) counts as unset, like a null one.
+					// An array of nulls only (a field initializer's size) counts as unset: each slot gets a blank child, as
+					// a scene fills the slots the editor showed; a null array stays empty.
 					if (f.GetValue(c) is Array a ? a.Cast<object>().Any(e => e is not null) : f.GetValue(c) is not null) continue;
 					Type ft = f.FieldType;
-					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					if (ft.IsArray) FillArray(c, f, (f.GetValue(c) as Array)?.Length ?? 0);
 					else if (ft != ElementType(ft)) f.SetValue(c, Activator.CreateInstance(ft));
 					else if (ft == typeof(GameObject) || ft == typeof(Transform) || !ft.IsAbstract && !filling.Contains(ft)) {
 						var child = new GameObject(f.Name, c.go.transform, false) { placeholder = true };

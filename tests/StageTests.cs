@@ -1,0 +1,38 @@
+using System.Linq;
+using System.Net;
+using UnityEngine;
+using Xunit;
+
+public class StageTests
+{
+	// A tap once the menu has settled: no request or screen change under way, then the screens' own opening waits.
+	static void Tap(string path, string message = "onButton")
+	{
+		Assert.True(StandIn.Until(() => !ServerClient.Instance.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu()));
+		EngineLoop.Frames(30);
+		StandIn.Tap(path, message);
+	}
+
+	[Fact]
+	public void FromTheHomeScreenTheMapAndTheBriefingStartStageOneOnAFullFieldWithTheFirstWave()
+	{
+		using (var server = StandIn.StartToHome()) {
+			Tap("menu_sub_root/webview(Clone)/pos/btn_close");
+			Tap("Menu/m_FooterRoot", "OnClickTabQuest");
+			Tap("menu_sub_root/StageSelectRoot(Clone)/scroll/map_root_01(Clone)/m_buttons0/m_smallStageButton(Clone)/m_button");
+			Tap("menu_sub_root/StageSelectRoot(Clone)/stage_info(Clone)/m_okButton");
+			Tap("menu_sub_root/briefing_friend_select(Clone)/btnNext");
+			Tap("menu_sub_root/briefing_party_check(Clone)/btn_start");
+			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpStage" && GameFieldObject.Instance.GameStatus == GameFieldObject.GAME_STATUS.INPUT));
+
+			// Stage 1, no cooperator and no items; the saved party goes in the body.
+			int start = server.Requests.FindIndex(r => r.StartsWith("POST /game/start/"));
+			Assert.EndsWith("/1/0/0/0/0/0", server.Requests[start]);
+			Assert.Contains("\"d\":[{\"d1\":1001,\"d2\":10},", WebUtility.UrlDecode(server.Bodies[start]));
+			BlockObject[,] field = SingletonMonoBehaviour<GameFieldGemManager>.Instance.fieldBlocks;
+			Assert.Equal(63, field.Length);
+			Assert.All(field.Cast<BlockObject>(), b => Assert.True(ElementUtil.IsGem(b.element) && b.Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE)));
+			Assert.Equal(new[] { 300, 300 }, GameSystem.Instance.enemy_manager.enemy_list.Select(e => e.Hitpoint));
+		}
+	}
+}
