@@ -33,6 +33,17 @@ public class StageTests
 			Assert.Equal(63, field.Length);
 			Assert.All(field.Cast<BlockObject>(), b => Assert.True(ElementUtil.IsGem(b.element) && b.Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE)));
 			Assert.Equal(new[] { 300, 300 }, GameSystem.Instance.enemy_manager.enemy_list.Select(e => e.Hitpoint));
+
+			// A field with no chain left gets one made.
+			GameFieldGemManager gems = SingletonMonoBehaviour<GameFieldGemManager>.Instance;
+			for (int y = 0; y < 8; y++) {
+				for (int x = 0; x < 7; x++) {
+					field[x, y].element = (ELEMENT)((x + 3 * y) % 6);
+				}
+			}
+			Assert.False(gems.CheckDeleteBlock());
+			gems.ChangeBlock_One();
+			Assert.True(gems.CheckDeleteBlock());
 		}
 	}
 }
