@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Net;
 using UnityEngine;
@@ -44,6 +45,12 @@ public class StageTests
 			Assert.False(gems.CheckDeleteBlock());
 			gems.ChangeBlock_One();
 			Assert.True(gems.CheckDeleteBlock());
+
+			// Quitting mid-battle suspends it for the next start.
+			string suspended = ApplicationPath.PersistentPathPreferInternal("/PlayData.dat");
+			File.Delete(suspended);
+			EngineLoop.Quit();
+			Assert.True(File.Exists(suspended));
 		}
 	}
 }

@@ -49,6 +49,7 @@ namespace Player
 				}
 			}
 			if (EngineLoop.QuitRequested) Console.WriteLine("quit");
+			EngineLoop.Quit();
 			server?.Dispose();
 			return 0;
 		}

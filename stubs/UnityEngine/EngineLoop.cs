@@ -219,6 +219,12 @@ namespace UnityEngine
 			return list;
 		}
 
+		// The host ends the run: every live component gets OnApplicationQuit, as when the player quits.
+		public static void Quit()
+		{
+			foreach (Component c in ActiveComponents()) Call(c, FindMethod(c.GetType(), "OnApplicationQuit", 0), null);
+		}
+
 		static bool Live(Component c) => !c.destroyed && c.go.activeInHierarchy;
 		static bool IsEnabled(Component c) => c is not Behaviour b || b.enabledFlag;
 
