@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StageTests
@@ -31,6 +32,8 @@ public class StageTests
 			Assert.EndsWith("/1/0/0/0/0/0", server.Requests[start]);
 			Assert.Contains("\"d\":[{\"d1\":1001,\"d2\":10},", WebUtility.UrlDecode(server.Bodies[start]));
 			BlockObject[,] field = SingletonMonoBehaviour<GameFieldGemManager>.Instance.fieldBlocks;
+			Assert.True(StandIn.Until(() => GameSystem.Instance.playData.RESUME_INFO.started));
+			int[] turn = field.Cast<BlockObject>().Select(b => (int)b.element).ToArray();
 			Assert.Equal(63, field.Length);
 			Assert.All(field.Cast<BlockObject>(), b => Assert.True(ElementUtil.IsGem(b.element) && b.Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE)));
 			Assert.Equal(new[] { 300, 300 }, GameSystem.Instance.enemy_manager.enemy_list.Select(e => e.Hitpoint));
@@ -51,6 +54,17 @@ public class StageTests
 			File.Delete(suspended);
 			EngineLoop.Quit();
 			Assert.True(File.Exists(suspended));
+
+			// The next start offers the suspended battle and resumes it on the field of its turn.
+			string save = EngineLoop.DataPath;
+			EngineLoop.Reset();
+			EngineLoop.DataPath = save;
+			SceneManager.LoadScene("MpLogo");
+			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpTitle" && !ServerClient.Instance.IsBusy()));
+			StandIn.Tap("Title/title_root/btn_start");
+			StandIn.Tap("GameSystem/Panel_Center_Center/resumePopupRc(Clone)/pos/btn_yes");
+			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpStage" && GameFieldObject.Instance.GameStatus == GameFieldObject.GAME_STATUS.INPUT));
+			Assert.Equal(turn, SingletonMonoBehaviour<GameFieldGemManager>.Instance.fieldBlocks.Cast<BlockObject>().Select(b => (int)b.element));
 		}
 	}
 }
