@@ -64,7 +64,7 @@ namespace UnityEngine
 				}
 				string[] names = rest.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				foreach (string n in names) {
-					// "field[N]": that array field of the root's components holds N blank children.
+					// "field[N]": that array field of the root's components holds N blank children; [0] leaves any field empty.
 					if (n.EndsWith("]")) {
 						e.arrays[n.Substring(0, n.IndexOf('['))] = int.Parse(n.Substring(n.IndexOf('[') + 1).TrimEnd(']'));
 						continue;
@@ -123,8 +123,9 @@ namespace UnityEngine
 			Read();
 			if (!prefabs.TryGetValue(path, out Entry e)) return null;
 			var go = new GameObject(e.name, null, true) { placeholder = true };
+			Placeholders.counts = e.arrays;
 			foreach (Type t in e.types) EngineLoop.Add(go, t, true);
-			foreach (var a in e.arrays) foreach (Component c in go.components.ToArray()) Placeholders.FillArray(c, a.Key, a.Value);
+			Placeholders.counts = new Dictionary<string, int>();
 			return go;
 		}
 

@@ -172,7 +172,9 @@ namespace UnityEngine
 			var made = new List<GameObject>();
 			foreach (Assets.Entry e in Assets.Scene(name)) {
 				var go = new GameObject(e.name) { activeFlag = false, placeholder = true };
+				Placeholders.counts = e.arrays;
 				foreach (Type type in e.types) Add(go, type, true);
+				Placeholders.counts = new Dictionary<string, int>();
 				made.Add(go);
 			}
 			// As in a loaded scene, every root is active before the first Awake runs.

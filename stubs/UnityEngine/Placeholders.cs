@@ -28,11 +28,9 @@ namespace UnityEngine
 			t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : t;
 		static bool IsObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
-		internal static void FillArray(Component c, string name, int n)
-		{
-			FieldInfo f = Fields(c.GetType()).FirstOrDefault(x => x.Name == name && x.FieldType.IsArray);
-			if (f != null) FillArray(c, f, n);
-		}
+		// What assets.txt gives for the root being made ("field[N]"): an array field gets N blank children; any other
+		// field given 0 stays empty, as a scene leaves a field that the code fills itself.
+		internal static Dictionary<string, int> counts = new Dictionary<string, int>();
 
 		static void FillArray(Component c, FieldInfo f, int n)
 		{
@@ -57,7 +55,9 @@ namespace UnityEngine
 					// a scene fills the slots the editor showed; a null array stays empty.
 					if (f.GetValue(c) is Array a ? a.Cast<object>().Any(e => e is not null) : f.GetValue(c) is not null) continue;
 					Type ft = f.FieldType;
-					if (ft.IsArray) FillArray(c, f, (f.GetValue(c) as Array)?.Length ?? 0);
+					if (c.go.transform.parent == null && counts.TryGetValue(f.Name, out int n)) {
+						if (ft.IsArray) FillArray(c, f, n);
+					} else if (ft.IsArray) FillArray(c, f, (f.GetValue(c) as Array)?.Length ?? 0);
 					else if (ft != ElementType(ft)) f.SetValue(c, Activator.CreateInstance(ft));
 					else if (ft == typeof(GameObject) || ft == typeof(Transform) || !ft.IsAbstract && !filling.Contains(ft)) {
 						var child = new GameObject(f.Name, c.go.transform, false) { placeholder = true };
