@@ -1,15 +1,26 @@
-// Stand-in for NGUI's EventDelegate: a callback, or a method on a target looked up by name; lists of them run in order.
+// Stand-in for NGUI's EventDelegate: a callback, or a method on a target looked up by name (with the objects of its
+// parameters as arguments, as the editor wires them); lists of them run in order.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback ();
 
+	[System.Serializable]
+	public class Parameter
+	{
+		public Object obj;
+		public Parameter (Object obj) { this.obj = obj; }
+	}
+
 	MonoBehaviour mTarget;
 	string mMethodName;
-	Callback mCachedCallback;
+	[System.NonSerialized] Callback mCachedCallback;
+	public Parameter[] parameters;
 	bool mRawDelegate;
 	public bool oneShot = false;
 
@@ -45,6 +56,16 @@ public class EventDelegate
 
 	public bool Execute ()
 	{
+		if (parameters != null && parameters.Length > 0 && mTarget) {
+			for (System.Type t = mTarget.GetType(); t != null; t = t.BaseType) {
+				MethodInfo mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.FirstOrDefault(m => m.Name == mMethodName && m.GetParameters().Length == parameters.Length);
+				if (mi == null) continue;
+				mi.Invoke(mTarget, parameters.Select(p => (object)p.obj).ToArray());
+				return true;
+			}
+			return false;
+		}
 		Callback call = Resolve();
 		if (call == null || (!mRawDelegate && !mTarget)) return false;
 		call();

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player's start: starts the server stand-in, sets the engine's settings, loads a scene
 // and runs frames from typed commands: dotnet run --project stubs/Player -- [SCENE] [--server URL]
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -81,7 +82,7 @@ namespace Player
 				break;
 			case "click": {
 				string[] a = (arg ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				GameObject go = a.Length > 0 ? GameObject.Find(a[0]) : null;
+				GameObject go = a.Length > 0 ? Find(a[0]) : null;
 				if (go == null) Console.WriteLine("not found: " + arg);
 				else go.SendMessage(a.Length > 1 ? a[1] : "OnClick");
 				break;
@@ -89,6 +90,21 @@ namespace Player
 			case "key":
 				if (Enum.TryParse(arg, true, out KeyCode key)) EngineLoop.PressKey(key);
 				else Console.WriteLine("unknown key: " + arg);
+				break;
+			case "press":
+			case "move":
+			case "release": {
+				string[] xy = (arg ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Vector3 at = EngineLoop.MousePosition;
+				EngineLoop.Touch(parts[0], xy.Length > 1 ? float.Parse(xy[0]) : at.x, xy.Length > 1 ? float.Parse(xy[1]) : at.y);
+				break;
+			}
+			case "field":
+				Field();
+				break;
+			case "gui":
+				if (arg != null) EngineLoop.GuiPress = arg;
+				else foreach (string drawn in EngineLoop.GuiDrawn) Console.WriteLine(drawn);
 				break;
 			case "keyboard":
 				EngineLoop.KeyboardText = arg ?? "";
@@ -121,16 +137,54 @@ namespace Player
 		// Each object's path, whether it is active, and what its widgets show.
 		static void Dump(string path)
 		{
-			foreach (Transform t in EngineLoop.roots.ToArray()) Dump(t, t.gameObject.name, path);
+			List<Transform> roots = EngineLoop.roots.ToList();
+			foreach (Transform t in roots) Dump(t, Name(roots, t), path);
 		}
 
 		static void Dump(Transform t, string p, string under)
 		{
 			bool inside = under == null || p == under || p.EndsWith("/" + under) || p.StartsWith(under + "/") || p.Contains("/" + under + "/");
 			if (inside) Console.WriteLine(p + (t.gameObject.activeSelf ? " [on]" : " [off]") + Widgets(t.gameObject));
-			for (int i = 0; i < t.childCount; i++) {
-				Transform c = t.GetChild(i);
-				Dump(c, p + "/" + c.gameObject.name, under);
+			List<Transform> children = t.Cast<Transform>().ToList();
+			foreach (Transform c in children) Dump(c, p + "/" + Name(children, c), under);
+		}
+
+		// Same-named siblings are told apart by their place among them: "row(Clone)[2]" is the third (from [0]).
+		static string Name(List<Transform> siblings, Transform t)
+		{
+			List<Transform> same = siblings.FindAll(x => x.gameObject.name == t.gameObject.name);
+			return t.gameObject.name + (same.Count > 1 ? "[" + same.IndexOf(t) + "]" : "");
+		}
+
+		// A path as GameObject.Find takes it, or with "[N]" segments from a root, as dump prints them.
+		static GameObject Find(string path)
+		{
+			if (!path.Contains('[')) return GameObject.Find(path);
+			List<Transform> level = EngineLoop.roots.ToList();
+			Transform at = null;
+			foreach (string seg in path.TrimStart('/').Split('/')) {
+				int b = seg.IndexOf('[');
+				string name = b < 0 ? seg : seg.Substring(0, b);
+				int n = b < 0 ? 0 : int.Parse(seg.Substring(b + 1).TrimEnd(']'));
+				at = level.FindAll(x => x.gameObject.name == name).ElementAtOrDefault(n);
+				if (at == null) return null;
+				level = at.Cast<Transform>().ToList();
+			}
+			return at.gameObject;
+		}
+
+		// The battle field's gems by colour, top row first; cell (x, y) is touched at (50+90x, 197+90y).
+		static void Field()
+		{
+			BlockObject[,] blocks = SingletonMonoBehaviour<GameFieldGemManager>.Instance?.fieldBlocks;
+			if (blocks == null) {
+				Console.WriteLine("no field");
+				return;
+			}
+			for (int y = blocks.GetLength(1) - 1; y >= 0; y--) {
+				string row = "y=" + y + ":";
+				for (int x = 0; x < blocks.GetLength(0); x++) row += " " + (blocks[x, y] == null ? "-" : blocks[x, y].element.ToString());
+				Console.WriteLine(row);
 			}
 		}
 

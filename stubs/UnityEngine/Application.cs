@@ -59,11 +59,12 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static Vector3 mousePosition => Vector3.zero;
+		public static Vector3 mousePosition => EngineLoop.MousePosition;
 		public static Vector3 acceleration => Vector3.zero;
 		public static bool GetKeyDown(KeyCode key) => EngineLoop.keysDown.Contains(key);
-		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
+		// The host's press and release (EngineLoop.Touch) hold for one frame each.
+		public static bool GetMouseButtonDown(int button) => button == 0 && EngineLoop.mouseDown;
+		public static bool GetMouseButtonUp(int button) => button == 0 && EngineLoop.mouseUp;
 	}
 
 	public enum KeyCode

@@ -16,6 +16,10 @@ namespace UnityEngine
 			public string name;
 			public List<Type> types = new List<Type>();
 			public Dictionary<string, int> arrays = new Dictionary<string, int>();
+			public Dictionary<string, Type> arrayTypes = new Dictionary<string, Type>();
+			public Dictionary<string, string> refs = new Dictionary<string, string>();
+			public List<string[]> events = new List<string[]>();
+			public List<Entry> children = new List<Entry>();
 		}
 		internal sealed class AnimRule
 		{
@@ -56,22 +60,45 @@ namespace UnityEngine
 					rules.Add(new AnimRule { param = pv[0].Trim(), value = pv.Length > 1 ? pv[1].Trim() : null, state = lr[1].Trim() });
 					continue;
 				}
+				// "KEY > a/b": a child of the prefab (of the scene's root named a) at that path, made before the root's components.
+				string child = null;
+				if (key.Contains('>')) {
+					child = key.Substring(key.IndexOf('>') + 1).Trim();
+					key = key.Substring(0, key.IndexOf('>')).Trim();
+				}
 				var e = new Entry();
-				int eq = rest.IndexOf('=');
-				if (eq >= 0) {
+				int eq = rest.IndexOf('='), comma = rest.IndexOf(',');
+				if (kind == "scene" && child == null && eq >= 0 && (comma < 0 || eq < comma)) {
 					e.name = rest.Substring(0, eq).Trim();
 					rest = rest.Substring(eq + 1);
 				}
 				string[] names = rest.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				foreach (string n in names) {
-					// "field[N]": that array field of the root's components holds N blank children; [0] leaves any field empty.
-					if (n.EndsWith("]")) {
-						e.arrays[n.Substring(0, n.IndexOf('['))] = int.Parse(n.Substring(n.IndexOf('[') + 1).TrimEnd(']'));
-						continue;
-					}
-					Type t = FindType(n);
-					if (t != null) e.types.Add(t);
+					string[] lr = n.Split('=', 2, StringSplitOptions.TrimEntries);
+					// "field[N]": that array field holds N blank children ("field[N]=Type": each carrying Type); [0] leaves any field empty.
+					if (lr[0].EndsWith("]")) {
+						string f = lr[0].Substring(0, lr[0].IndexOf('['));
+						e.arrays[f] = int.Parse(lr[0].Substring(lr[0].IndexOf('[') + 1).TrimEnd(']'));
+						if (lr.Length > 1) e.arrayTypes[f] = FindType(lr[1]);
+					} else if (lr.Length > 1 && lr[1].EndsWith(")")) {
+						// "onClick=Type.Method(ArgType)": an event wired in the editor, calling Method on the nearest Type at or
+						// above this object with the nearest ArgType as its argument.
+						string[] parts = lr[1].TrimEnd(')').Split('(', '.');
+						e.events.Add(new[] { lr[0], parts[0], parts[1], parts.Length > 2 ? parts[2] : "" });
+					} else if (lr.Length > 1) e.refs[lr[0]] = lr[1];	// "field=path": the object at that path ("." itself)
+					else if (FindType(n) is Type t) e.types.Add(t);
 					else Debug.LogWarning("assets.txt: unknown component type " + n);
+				}
+				if (child != null) {
+					Entry owner;
+					if (kind == "scene") {
+						string root = child.Split('/')[0];
+						owner = scenes.GetValueOrDefault(key)?.FindLast(r => r.name == root);
+						child = child.Substring(root.Length).TrimStart('/');
+					} else owner = prefabs.GetValueOrDefault(key);
+					e.name = child;
+					owner?.children.Add(e);
+					continue;
 				}
 				if (kind == "scene") {
 					if (!scenes.TryGetValue(key, out List<Entry> roots)) scenes[key] = roots = new List<Entry>();
@@ -123,10 +150,53 @@ namespace UnityEngine
 			Read();
 			if (!prefabs.TryGetValue(path, out Entry e)) return null;
 			var go = new GameObject(e.name, null, true) { placeholder = true };
-			Placeholders.counts = e.arrays;
-			foreach (Type t in e.types) EngineLoop.Add(go, t, true);
-			Placeholders.counts = new Dictionary<string, int>();
+			Build(go, e);
 			return go;
+		}
+
+		// The entry's children with their components first, then its own components; then the wired events.
+		internal static void Build(GameObject go, Entry e)
+		{
+			BuildTree(go, e);
+			Wire(go, e);
+		}
+
+		static void BuildTree(GameObject go, Entry e)
+		{
+			foreach (Entry c in e.children) BuildTree(go.transform.Find(c.name).gameObject, c);
+			foreach (Type t in e.types) {
+				Placeholders.spec = e;
+				Placeholders.specObject = go;
+				if (go.components.Find(t.IsInstanceOfType) == null) EngineLoop.Add(go, t, true);
+			}
+			Placeholders.spec = null;
+			Placeholders.specObject = null;
+		}
+
+		static void Wire(GameObject go, Entry e)
+		{
+			foreach (Entry c in e.children) Wire(go.transform.Find(c.name).gameObject, c);
+			foreach (string[] ev in e.events) {
+				Component owner = go.components.Find(c => c.GetType().GetField(ev[0]) != null);
+				if (owner == null || owner.GetType().GetField(ev[0]).GetValue(owner) is not System.Collections.IList list) continue;
+				Type dt = list.GetType().GetGenericArguments()[0];
+				object del = Activator.CreateInstance(dt, Above(go, ev[1]), ev[2]);
+				if (ev[3] != "") {
+					FieldInfo pf = dt.GetField("parameters");
+					Array ps = Array.CreateInstance(pf.FieldType.GetElementType(), 1);
+					ps.SetValue(Activator.CreateInstance(pf.FieldType.GetElementType(), Above(go, ev[3])), 0);
+					pf.SetValue(del, ps);
+				}
+				list.Add(del);
+			}
+		}
+
+		static Component Above(GameObject go, string type)
+		{
+			Type t = FindType(type);
+			for (Transform at = go.transform; at is not null && t != null; at = at.parentT)
+				if (at.go.components.Find(t.IsInstanceOfType) is Component c) return c;
+			return null;
 		}
 
 		internal static string TextFile(string path)

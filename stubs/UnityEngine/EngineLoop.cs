@@ -62,6 +62,21 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) => keysNext.Add(key);
 
+		// The touch (mouse button 0) at a screen position: "press" and "release" give the next frame's down and up edges.
+		public static Vector3 MousePosition;
+		internal static bool mouseDown, mouseUp, mouseDownNext, mouseUpNext;
+		public static void Touch(string phase, float x, float y)
+		{
+			MousePosition = new Vector3(x, y, 0f);
+			if (phase == "press") mouseDownNext = true;
+			else if (phase == "release") mouseUpNext = true;
+		}
+
+		// Immediate-mode GUI: what OnGUI drew in the last frame, and the button label the host presses in the next.
+		public static readonly List<string> GuiDrawn = new List<string>();
+		public static string GuiPress;
+		internal static string guiPressing;
+
 		public static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++) Frame();
@@ -90,6 +105,9 @@ namespace UnityEngine
 				Time.Advance();
 				keysDown = keysNext;
 				keysNext = new HashSet<KeyCode>();
+				mouseDown = mouseDownNext;
+				mouseUp = mouseUpNext;
+				mouseDownNext = mouseUpNext = false;
 				AwaitWWW();
 				List<Component> comps = ActiveComponents();
 				foreach (Component c in comps)
@@ -103,6 +121,12 @@ namespace UnityEngine
 				RunCoroutines(false);
 				foreach (Component c in comps)
 					if (c.started && IsEnabled(c) && Live(c)) Call(c, Magic.For(c.GetType()).LateUpdate, null);
+				guiPressing = GuiPress;
+				GuiPress = null;
+				GuiDrawn.Clear();
+				foreach (Component c in comps)
+					if (c.started && IsEnabled(c) && Live(c)) Call(c, Magic.For(c.GetType()).OnGUI, null);
+				guiPressing = null;
 				RunCoroutines(true);
 				FlushDestroy();
 				for (int i = 0; i < 8 && pendingScene != null; i++) {
@@ -140,6 +164,10 @@ namespace UnityEngine
 			pendingScene = null;
 			keysDown.Clear();
 			keysNext.Clear();
+			mouseDown = mouseUp = mouseDownNext = mouseUpNext = false;
+			MousePosition = Vector3.zero;
+			GuiPress = null;
+			GuiDrawn.Clear();
 			FrameCount = 0;
 			Time.Reset();
 			Random.InitState(0);
@@ -172,9 +200,7 @@ namespace UnityEngine
 			var made = new List<GameObject>();
 			foreach (Assets.Entry e in Assets.Scene(name)) {
 				var go = new GameObject(e.name) { activeFlag = false, placeholder = true };
-				Placeholders.counts = e.arrays;
-				foreach (Type type in e.types) Add(go, type, true);
-				Placeholders.counts = new Dictionary<string, int>();
+				Assets.Build(go, e);
 				made.Add(go);
 			}
 			// As in a loaded scene, every root is active before the first Awake runs.
@@ -234,7 +260,7 @@ namespace UnityEngine
 
 		internal sealed class Magic
 		{
-			public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnLevelWasLoaded;
+			public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy, OnLevelWasLoaded;
 			static readonly Dictionary<Type, Magic> cache = new Dictionary<Type, Magic>();
 
 			public static Magic For(Type t)
@@ -242,7 +268,7 @@ namespace UnityEngine
 				if (!cache.TryGetValue(t, out Magic m))
 					cache[t] = m = new Magic {
 						Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
-						Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0), OnDisable = FindMethod(t, "OnDisable", 0),
+						Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0), OnGUI = FindMethod(t, "OnGUI", 0), OnDisable = FindMethod(t, "OnDisable", 0),
 						OnDestroy = FindMethod(t, "OnDestroy", 0), OnLevelWasLoaded = FindMethod(t, "OnLevelWasLoaded", 0) ?? FindMethod(t, "OnLevelWasLoaded", 1),
 					};
 				return m;
@@ -536,22 +562,47 @@ namespace UnityEngine
 
 		static bool IsList(object v) => v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>);
 
+		// [Serializable] class instances of the game's are copied as Unity's serialization copies them (at most 7 deep); one whose
+		// object references moved into the copy loses its [NonSerialized] state (e.g. a callback bound to the original).
+		static int remapDepth;
+		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		static object Remap(object v, Dictionary<Object, Object> map)
 		{
 			if (v is Object o) return map.TryGetValue(o, out Object n) ? n : o;
 			if (v is Array a) {
 				var na = (Array)a.Clone();
 				if (!a.GetType().GetElementType().IsValueType)
-					for (int i = 0; i < na.Length; i++)
-						if (na.GetValue(i) is Object e) na.SetValue(Remap(e, map), i);
+					for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map), i);
 				return na;
 			}
 			if (v != null && IsList(v)) {
 				var nl = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object e in (IList)v) nl.Add(e is Object eo ? Remap(eo, map) : e);
+				foreach (object e in (IList)v) nl.Add(Remap(e, map));
 				return nl;
 			}
-			return v;
+			if (v == null || !Placeholders.IsPlainClass(v.GetType()) || remapDepth >= 7) return v;
+			object copy = memberwiseClone.Invoke(v, null);
+			bool moved = false;
+			remapDepth++;
+			try {
+				var fields = new List<FieldInfo>();
+				for (Type t = v.GetType(); t != typeof(object); t = t.BaseType)
+					fields.AddRange(t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
+				foreach (FieldInfo f in fields) {
+					object fv = f.GetValue(v);
+					if (f.IsNotSerialized || fv is Delegate) continue;
+					object nv = Remap(fv, map);
+					moved |= fv is Object && !ReferenceEquals(fv, nv);
+					f.SetValue(copy, nv);
+				}
+				if (moved)
+					foreach (FieldInfo f in fields)
+						if (f.IsNotSerialized) f.SetValue(copy, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			} finally {
+				remapDepth--;
+			}
+			return copy;
 		}
 	}
 

@@ -1,18 +1,27 @@
-// Stand-in for UnityEngine's immediate-mode GUI: draws nothing; buttons are never pressed, text fields return their text.
+// Stand-in for UnityEngine's immediate-mode GUI: draws nothing but records each label, text field and button of the frame
+// (EngineLoop.GuiDrawn); a button is pressed when the host names its label for the frame (EngineLoop.GuiPress).
 namespace UnityEngine
 {
 	public static class GUI
 	{
 		public static GUISkin skin { get; } = new GUISkin();
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static void Label(Rect position, string text, GUIStyle style) => EngineLoop.GuiDrawn.Add(text);
 	}
 
 	public static class GUILayout
 	{
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
-		public static string TextField(string text, params GUILayoutOption[] options) => text;
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => text;
+		public static bool Button(string text, params GUILayoutOption[] options) => Button(text, null, options);
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			EngineLoop.GuiDrawn.Add("[" + text + "]");
+			return text == EngineLoop.guiPressing;
+		}
+		public static string TextField(string text, params GUILayoutOption[] options) => TextField(text, null, options);
+		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options)
+		{
+			EngineLoop.GuiDrawn.Add(text);
+			return text;
+		}
 		public static void Box(Texture image, params GUILayoutOption[] options) { }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }

@@ -1,4 +1,6 @@
-// Stand-in for what scene and prefab files would fill in: serialized Component/GameObject fields left null get blank child objects.
+// Stand-in for what scene and prefab files would fill in: serialized Component/GameObject fields left null get blank child
+// objects (an existing child of the field's name is used), and so do those of [Serializable] class instances in fields;
+// assets.txt's lines for the object being made (Assets.Entry) give array sizes and types, references and wired events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,14 +14,15 @@ namespace UnityEngine
 		static readonly HashSet<Type> filling = new HashSet<Type>();
 
 		// Fields Unity would serialize (public or [SerializeField], not static, [NonSerialized] or readonly)
-		// of a Component or GameObject type, or arrays/lists of them.
+		// of a Component or GameObject type or a [Serializable] class of the game's, or arrays/lists of them.
 		static FieldInfo[] Fields(Type type)
 		{
 			if (cache.TryGetValue(type, out FieldInfo[] fields)) return fields;
 			var list = new List<FieldInfo>();
-			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttributes(false).Any(a => a.GetType().Name == "SerializeField")) && IsObjectType(ElementType(f.FieldType)))
+					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttributes(false).Any(a => a.GetType().Name == "SerializeField"))
+						&& (IsObjectType(ElementType(f.FieldType)) || IsPlainClass(ElementType(f.FieldType))))
 						list.Add(f);
 			return cache[type] = list.ToArray();
 		}
@@ -27,42 +30,65 @@ namespace UnityEngine
 		static Type ElementType(Type t) =>
 			t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : t;
 		static bool IsObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+		internal static bool IsPlainClass(Type t) => t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			&& t != typeof(string) && t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Object).Assembly;
 
-		// What assets.txt gives for the root being made ("field[N]"): an array field gets N blank children; any other
-		// field given 0 stays empty, as a scene leaves a field that the code fills itself.
-		internal static Dictionary<string, int> counts = new Dictionary<string, int>();
+		// The assets.txt entry of the object being made, and that object.
+		internal static Assets.Entry spec;
+		internal static GameObject specObject;
 
-		static void FillArray(Component c, FieldInfo f, int n)
+		static GameObject Child(Transform parent, string name) =>
+			parent.children.Find(x => x.go.name == name)?.go ?? new GameObject(name, parent, false) { placeholder = true };
+
+		static object Slot(Type et, GameObject child) => et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : child.GetComponent(et);
+
+		static void FillArray(object owner, FieldInfo f, Transform parent, int n, Type carried)
 		{
 			Type et = f.FieldType.GetElementType();
 			Array a = Array.CreateInstance(et, n);
 			for (int i = 0; i < n; i++) {
-				var child = new GameObject(f.Name + i, c.go.transform, false) { placeholder = true };
-				a.SetValue(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : child.GetComponent(et), i);
+				GameObject child = Child(parent, f.Name + i);
+				if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
+				a.SetValue(Slot(et, child), i);
 			}
-			f.SetValue(c, a);
+			f.SetValue(owner, a);
 		}
 
-		internal static void Fill(Component c)
+		internal static void Fill(Component c) => Fill(c, c.GetType(), c.go.transform, c.go == specObject ? spec : null);
+
+		static void Fill(object owner, Type type, Transform at, Assets.Entry e)
 		{
-			Type type = c.GetType();
 			FieldInfo[] fields = Fields(type);
 			if (fields.Length == 0 || filling.Contains(type) || filling.Count > 8) return;
 			filling.Add(type);
 			try {
 				foreach (FieldInfo f in fields) {
+					Type ft = f.FieldType, et = ElementType(ft);
+					object v = f.GetValue(owner);
+					if (e != null && e.refs.TryGetValue(f.Name, out string path)) {
+						Transform t = path == "." ? at : at.Find(path);
+						f.SetValue(owner, t is null ? null : Slot(ft, t.go));
+						continue;
+					}
+					// [Serializable] class instances the code made (e.g. an array's initializer) get their own fields filled.
+					if (IsPlainClass(et)) {
+						if (!Fields(et).Any(x => IsObjectType(ElementType(x.FieldType)))) continue;
+						if (v is System.Collections.IList items)
+							for (int i = 0; i < items.Count; i++) {
+								if (items[i] is not null) Fill(items[i], items[i].GetType(), Child(at, f.Name + i).transform, null);
+							}
+						else if (v is not null) Fill(v, v.GetType(), Child(at, f.Name).transform, null);
+						continue;
+					}
 					// An array of nulls only (a field initializer's size) counts as unset: each slot gets a blank child, as
 					// a scene fills the slots the editor showed; a null array stays empty.
-					if (f.GetValue(c) is Array a ? a.Cast<object>().Any(e => e is not null) : f.GetValue(c) is not null) continue;
-					Type ft = f.FieldType;
-					if (c.go.transform.parent == null && counts.TryGetValue(f.Name, out int n)) {
-						if (ft.IsArray) FillArray(c, f, n);
-					} else if (ft.IsArray) FillArray(c, f, (f.GetValue(c) as Array)?.Length ?? 0);
-					else if (ft != ElementType(ft)) f.SetValue(c, Activator.CreateInstance(ft));
-					else if (ft == typeof(GameObject) || ft == typeof(Transform) || !ft.IsAbstract && !filling.Contains(ft)) {
-						var child = new GameObject(f.Name, c.go.transform, false) { placeholder = true };
-						f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.GetComponent(ft));
-					}
+					if (v is Array a ? a.Cast<object>().Any(x => x is not null) : v is not null) continue;
+					if (e != null && e.arrays.TryGetValue(f.Name, out int n)) {
+						if (ft.IsArray) FillArray(owner, f, at, n, e.arrayTypes.GetValueOrDefault(f.Name));
+					} else if (ft.IsArray) FillArray(owner, f, at, (v as Array)?.Length ?? 0, null);
+					else if (ft != et) f.SetValue(owner, Activator.CreateInstance(ft));
+					else if (ft == typeof(GameObject) || ft == typeof(Transform) || !ft.IsAbstract && !filling.Contains(ft))
+						f.SetValue(owner, Slot(ft, Child(at, f.Name)));
 				}
 			} finally {
 				filling.Remove(type);
