@@ -22,7 +22,6 @@ namespace Player
 				else scene = args[i];
 			}
 			string root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory);
-			StandInServer server = null;
 			if (serverUrl == null) {
 				string data = root != null ? Path.Combine(root, "stubs", "Server", "data") : Path.Combine(AppContext.BaseDirectory, "data");
 				int port = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_PORT"), out int p) ? p : 8780;
@@ -54,6 +53,9 @@ namespace Player
 			server?.Dispose();
 			return 0;
 		}
+
+		static StandInServer server;
+		static int shown;
 
 		static string FindRoot(string dir)
 		{
@@ -99,6 +101,12 @@ namespace Player
 				EngineLoop.Touch(parts[0], xy.Length > 1 ? float.Parse(xy[0]) : at.x, xy.Length > 1 ? float.Parse(xy[1]) : at.y);
 				break;
 			}
+			case "requests":
+				if (server == null) break;
+				lock (server.Requests) {
+					for (; shown < server.Requests.Count; shown++) Console.WriteLine(server.Requests[shown]);
+				}
+				break;
 			case "field":
 				Field();
 				break;
