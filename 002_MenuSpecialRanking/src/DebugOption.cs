@@ -204,7 +204,7 @@ public class DebugOption : MonoBehaviour
 						for (int j = 0; j < 8; ++j) {
 							int did;
 							if (((6 + j) <= data.Length) && !string.IsNullOrEmpty (data [5 + j]) && int.TryParse (data [5 + j], out did)) {
-								SingletonMonoBehaviour<ServerClient>.Instance.Request (ServerClient.SEQ.DIVER_ADD, level, did, index);
+								SingletonMonoBehaviour<ServerClient>.Instance.Request (ServerClient.SEQ.DIVER_ADD, did, level, index);
 							}
 						}
 					}

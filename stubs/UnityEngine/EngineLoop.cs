@@ -133,6 +133,7 @@ namespace UnityEngine
 					string s = pendingScene;
 					pendingScene = null;
 					DoLoadScene(s);
+					FlushDestroy();
 				}
 			} finally {
 				inFrame = false;

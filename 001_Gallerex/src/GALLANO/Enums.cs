@@ -2,11 +2,11 @@ namespace Gallerex.GALLANO
 {
 	public enum ENV_TYPE
 	{
-		DEVELOP,
 		SAND,
 		TRIAL,
 		EXPO,
 		PRODUCTION,
+		DEVELOP = SAND,
 	}
 
 	public enum PlatformID
