@@ -292,6 +292,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		Request(SEQ.STAGE_INFO_FRIEND);
 		Request(SEQ.GALLEREX_CONNECT_URL);
 		Request(SEQ.GALLEREX_BANK_INIT);
+		Request(SEQ.GALLEREX_BANK_INFO);
 		Request(SEQ.CURRENCY_HISTORY_CHECK);
 		Request(SEQ.USER_PROFILE);
 		Request(SEQ.GODDESS_PIECE);

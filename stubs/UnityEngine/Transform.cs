@@ -94,11 +94,11 @@ namespace UnityEngine
 		}
 
 		// Finds inactive children too; "a/b" paths and "..". A missing plain name becomes a blank placeholder child;
-		// a missing "(Clone)" name or ".." above the root gives null.
+		// a missing "(Clone)" name or ".." above the root gives null; a null path, as an empty one, is the transform itself.
 		public Transform Find(string n)
 		{
 			Transform t = this;
-			foreach (string s in n.Split('/')) {
+			foreach (string s in (n ?? "").Split('/')) {
 				if (s.Length == 0) continue;
 				if (s == "..") {
 					t = t.parentT;
