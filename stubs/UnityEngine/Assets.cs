@@ -184,7 +184,7 @@ namespace UnityEngine
 				if (ev[3] != "") {
 					FieldInfo pf = dt.GetField("parameters");
 					Array ps = Array.CreateInstance(pf.FieldType.GetElementType(), 1);
-					ps.SetValue(Activator.CreateInstance(pf.FieldType.GetElementType(), Above(go, ev[3])), 0);
+					ps.SetValue(Activator.CreateInstance(pf.FieldType.GetElementType(), new object[] { Above(go, ev[3]) }), 0);
 					pf.SetValue(del, ps);
 				}
 				list.Add(del);
