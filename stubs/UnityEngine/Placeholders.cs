@@ -72,6 +72,9 @@ namespace UnityEngine
 					}
 					// [Serializable] class instances the code made (e.g. an array's initializer) get their own fields filled.
 					if (IsPlainClass(et)) {
+						// "field[N]" on a list of them: the list is given N instances (the entries the editor showed).
+						if (v is System.Collections.IList grow && !ft.IsArray && e != null && e.arrays.TryGetValue(f.Name, out int size))
+							while (grow.Count < size) grow.Add(Activator.CreateInstance(et));
 						if (!Fields(et).Any(x => IsObjectType(ElementType(x.FieldType)))) continue;
 						if (v is System.Collections.IList items)
 							for (int i = 0; i < items.Count; i++) {
