@@ -148,6 +148,11 @@ public class SpecialTests
 			Assert.Equal("Yuki's Dream", Label(levels + "/title/subject"));
 			Assert.True(Asked(server, "POST /game/substory/list/master/"));
 			Assert.True(Asked(server, "POST /game/substory/list/grade/", "/401"));
+
+			// Back to the substory list, and its row to the levels again.
+			Tap(levels + "/m_backButton");
+			Assert.Equal("04/01 00:00", Label("menu_sub_root/substory_root(Clone)/m_listView/listObj(Clone)/m_timeSchedule"));
+			Tap("menu_sub_root/substory_root(Clone)/m_listView/listObj(Clone)");
 			Tap(levels + "/m_scrollObject/listObj2(Clone)[1]");
 			Briefing();
 			Assert.True(Asked(server, "POST /game/substory/start/", "/4011/0/0/0/0/0"));
