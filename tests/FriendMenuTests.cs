@@ -48,7 +48,16 @@ public class FriendMenuTests
 		lock (server.Requests) return server.Requests.Any(match);
 	}
 
-	static void Row(int n) => Tap(Rows + "[" + n + "]");
+	// The Nth of the same-named rows under a list, as the player's "name[N]" names it.
+	static GameObject Nth(string path, int n)
+	{
+		Assert.True(StandIn.Until(() => !ServerClient.Instance.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu() && GameObject.Find(path) != null), path);
+		EngineLoop.Frames(30);
+		Transform list = GameObject.Find(path).transform.parent;
+		return Enumerable.Range(0, list.childCount).Select(list.GetChild).Where(t => t.name == path.Substring(path.LastIndexOf('/') + 1)).ElementAt(n).gameObject;
+	}
+
+	static void Row(int n) => Nth(Rows, n).SendMessage("onButton");
 
 	[Fact]
 	public void TheFriendListShowsItsCountAndRowsAndAcceptsARequestUnlessFullAndRemovesAFriend()
@@ -189,6 +198,104 @@ public class FriendMenuTests
 		} finally {
 			Environment.SetEnvironmentVariable("FACEBOOK_LOGIN", null);
 			Facebook.FB.Logout();
+		}
+	}
+
+	static void OpenMenu(params int[] rows)
+	{
+		Tap("Menu/m_HeaderRoot", "OnClickButtonMenu");
+		foreach (int n in rows) Row(n);
+	}
+
+	static bool Active(string screen, string path) => GameObject.Find(screen).transform.Find(path).gameObject.activeSelf;
+
+	[Fact]
+	public void TheNameChangeSendsANewNameToTheHeaderButLeavesOkOffForAnUnchangedOrStrippedNameAndShowsATabooReply()
+	{
+		using (var server = Home()) {
+			OpenMenu(0, 1);
+			string screen = "menu_sub_root/option_username_change(Clone)";
+			foreach (string name in new[] { "Player", "Yu&ki" }) {
+				Type(screen + "/pos/input/input_txt", name);
+				EngineLoop.Frames(5);
+				Assert.False(Active(screen, "pos/btn_ok"), name);
+			}
+			Type(screen + "/pos/input/input_txt", "Taboo");
+			Tap(screen + "/pos/btn_ok");
+			Assert.Equal("This name cannot be used.", Text(Popup));
+			Assert.Equal("Player", SaveData.Data.UserName);
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+
+			Type(screen + "/pos/input/input_txt", "Hikari");
+			Tap(screen + "/pos/btn_ok");
+			Assert.Equal("Your name was changed.", Text(Popup));
+			Assert.True(Sent(server, r => r == "POST /user/profile/update/userName/5f3a9c1e7b2d4a60@c41d8e2f9a7b3650/Hikari"));
+			Assert.Equal("Hikari", Text("Menu/m_HeaderRoot/nameLabel"));
+		}
+	}
+
+	[Fact]
+	public void TheMenuListShowsPlayerInfoTheItemsAndTheLoginBonusList()
+	{
+		using (var server = Home()) {
+			OpenMenu(0, 0);
+			Assert.Equal("12500", Text("Menu/player_info_root(Clone)/window/gold/value"));
+			Tap("Menu/player_info_root(Clone)/window/btn_ok");
+			Row(2);
+			string items = "menu_sub_root/option_itemlist_select(Clone)/scroll_offset/scroll/option_itemlist_list(Clone)";
+			Assert.Equal("AP Recovery", Nth(items, 1).transform.Find("name_item_txt").GetComponent<UILabel>().text);
+			Assert.Equal("x3", Nth(items, 1).transform.Find("unit_value").GetComponent<UILabel>().text);
+			Assert.True(Sent(server, r => r.StartsWith("GET /user/item/list/")));
+		}
+		using (var server = Home()) {
+			OpenMenu(0, 3);
+			Assert.Equal("Total 12 days, 3 in a row", Text("menu_sub_root/menu_login_bonus(Clone)/m_totalLoginLabel"));
+			Assert.Equal("Login bonus day 4", Text("menu_sub_root/menu_login_bonus(Clone)/m_tomorrowItemLabel"));
+		}
+	}
+
+	[Fact]
+	public void ACampaignCodeIsSentAndAWrongOneGetsItsMessage()
+	{
+		using (var server = Home()) {
+			OpenMenu(1);
+			string row = "menu_sub_root/option_campaign_select(Clone)/scroll_offset/scroll/option_campaign_list(Clone)";
+			Assert.Equal("Magazine campaign", Text(row + "/title"));
+			Type(row + "/input/input_txt", "MAG2024");
+			Tap(row + "/btn_ok");
+			Assert.Equal("Your reward has been sent to the present box.", Text(Popup));
+			Assert.True(Sent(server, r => r == "POST /event/serialcode/regist/5f3a9c1e7b2d4a60@c41d8e2f9a7b3650/1/MAG2024"));
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+			Type(row + "/input/input_txt", "WRONG1");
+			Tap(row + "/btn_ok");
+			Assert.Equal("This code is not valid.", Text(Popup));
+		}
+	}
+
+	[Fact]
+	public void EcoModeOptionsAndTheGalleriesKeepTheirSettingsAndTheLastRowReturnsToTheTitle()
+	{
+		using (var server = Home()) {
+			OpenMenu(2);
+			Tap("GameSystem/Panel_Center_Center/ecomode_popup(Clone)/pos/btn_eco");
+			Assert.True(SaveData.TestFlag(SaveData.SYSTEM_FLAG.LOW_SPEC));
+
+			Row(3);
+			string options = "menu_sub_root/option_option(Clone)/pos";
+			Assert.True(StandIn.Until(() => GameObject.Find(options + "/music/volume_slider/Slider") != null));
+			GameObject.Find(options + "/music/volume_slider/Slider").GetComponent<UISlider>().value = 0f;
+			Tap(options + "/atb/switch", "onTap");
+			EngineLoop.Frames(2);
+			StandIn.Tap(options + "/atb/switch", "onRelease");
+			EngineLoop.Frames(5);
+			Assert.Equal(0, SaveData.GetVolume(SaveData.VOLUME_ID.BGM));
+			Assert.True(SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB));
+			Assert.False(Active(options, "atb/switch/on"));
+
+			OpenMenu(4, 0);
+			Assert.Equal("No.1", Text("menu_sub_root/option_gallery(Clone)/scroll_offset/scroll/faceicon_for_list_v2(Clone)/sub_txt"));
+			OpenMenu(5);
+			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpTitle"));
 		}
 	}
 }
