@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // Friends, the menu list and its screens, the title's extras: each from the home screen (or the title) as the player runs them.
@@ -296,6 +297,34 @@ public class FriendMenuTests
 			Assert.Equal("No.1", Text("menu_sub_root/option_gallery(Clone)/scroll_offset/scroll/faceicon_for_list_v2(Clone)/sub_txt"));
 			OpenMenu(5);
 			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpTitle"));
+		}
+	}
+
+	[Fact]
+	public void TheTitlesSupportPopupClearsTheCacheSoThePatchIsFetchedAgainAndSetsEcoMode()
+	{
+		using (var server = StandIn.StartToHome()) {
+			string save = EngineLoop.DataPath;
+			EngineLoop.Reset();
+			EngineLoop.DataPath = save;
+			SceneManager.LoadScene("MpLogo");
+			Assert.True(StandIn.Until(() => Application.loadedLevelName == "MpTitle" && GameObject.Find("Title/title_root").GetComponent<Animator>().GetBool(Animator.StringToHash("tap_switch"))));
+			string popup = "GameSystem/Panel_Center_Center/titlePopupRc(Clone)/pos";
+			StandIn.Tap("Title/title_root/bg_img/btn_support");
+			StandIn.Tap(popup + "/Table/btn_02");
+			StandIn.Tap("GameSystem/Panel_Center_Center/cachePopupRc(Clone)/pos/btn_yes");
+			Assert.False(File.Exists(Path.Combine(save, "dldata", "xml_enemydata.dat")));
+			StandIn.Tap(popup + "/Table/btn_04");
+			StandIn.Tap("GameSystem/Panel_Center_Center/ecomodePopup(Clone)/pos/btn_eco");
+			Assert.True(SaveData.TestFlag(SaveData.SYSTEM_FLAG.LOW_SPEC));
+
+			StandIn.Tap(popup + "/btn_close");
+			EngineLoop.Frames(30);
+			StandIn.Tap("Title/title_root/btn_start");
+			EngineLoop.Frames(10);
+			GameObject.Find("Title").SendMessage("infoOkButtonCallback");
+			Assert.True(StandIn.Until(() => File.Exists(Path.Combine(save, "dldata", "xml_enemydata.dat"))));
+			lock (server.Requests) Assert.Equal(2, server.Requests.Count(r => r == "GET /patch/patch001.zip"));
 		}
 	}
 }
