@@ -44,14 +44,14 @@ namespace UnityEngine
 
 		static void FillArray(object owner, FieldInfo f, Transform parent, int n, Type carried)
 		{
-			Type et = f.FieldType.GetElementType();
+			Type et = ElementType(f.FieldType);
 			Array a = Array.CreateInstance(et, n);
 			for (int i = 0; i < n; i++) {
 				GameObject child = Child(parent, f.Name + i);
 				if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
 				a.SetValue(Slot(et, child), i);
 			}
-			f.SetValue(owner, a);
+			f.SetValue(owner, f.FieldType.IsArray ? a : Activator.CreateInstance(f.FieldType, a));
 		}
 
 		internal static void Fill(Component c) => Fill(c, c.GetType(), c.go.transform, c.go == specObject ? spec : null);
@@ -84,7 +84,7 @@ namespace UnityEngine
 					// a scene fills the slots the editor showed; a null array stays empty.
 					if (v is Array a ? a.Cast<object>().Any(x => x is not null) : v is not null) continue;
 					if (e != null && e.arrays.TryGetValue(f.Name, out int n)) {
-						if (ft.IsArray) FillArray(owner, f, at, n, e.arrayTypes.GetValueOrDefault(f.Name));
+						if (ft.IsArray || ft != et && n > 0) FillArray(owner, f, at, n, e.arrayTypes.GetValueOrDefault(f.Name));
 					} else if (ft.IsArray) FillArray(owner, f, at, (v as Array)?.Length ?? 0, null);
 					else if (ft != et) f.SetValue(owner, Activator.CreateInstance(ft));
 					else if (ft == typeof(GameObject) || ft == typeof(Transform) || !ft.IsAbstract && !filling.Contains(ft))

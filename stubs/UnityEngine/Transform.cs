@@ -93,12 +93,12 @@ namespace UnityEngine
 			list.Insert(System.Math.Clamp(index, 0, list.Count), this);
 		}
 
-		// Finds inactive children too; "a/b" paths and "..". A missing plain name becomes a blank placeholder child;
+		// Finds inactive children too; "a/b" paths and ".."; an empty or null path is the transform itself (as the engine of the game's time). A missing plain name becomes a blank placeholder child;
 		// a missing "(Clone)" name or ".." above the root gives null.
 		public Transform Find(string n)
 		{
 			Transform t = this;
-			foreach (string s in n.Split('/')) {
+			foreach (string s in (n ?? "").Split('/')) {
 				if (s.Length == 0) continue;
 				if (s == "..") {
 					t = t.parentT;
