@@ -93,7 +93,7 @@ namespace UnityEngine
 			list.Insert(System.Math.Clamp(index, 0, list.Count), this);
 		}
 
-		// Finds inactive children too; "a/b" paths and ".."; an empty or null path is the transform itself (as the engine of the game's time). A missing plain name becomes a blank placeholder child;
+		// Finds inactive children too; "a/b" paths and ".."; an empty or null path is the transform itself (as in the engine version the game was made for). A missing plain name becomes a blank placeholder child;
 		// a missing "(Clone)" name or ".." above the root gives null.
 		public Transform Find(string n)
 		{
