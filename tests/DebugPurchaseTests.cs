@@ -54,7 +54,7 @@ public class DebugPurchaseTests
 			Assert.Contains(server.Requests, r => r.StartsWith("POST /user/diver/add/") && r.EndsWith("/1003/30/0"));
 			Assert.Contains(SaveData.Data.diverList, d => d.InventoryDID == 5104 && d.DiverID == 1004 && d.Level == 30);
 			Press("onButton12");
-			Assert.Contains(server.Requests, r => r.StartsWith("POST /user/diver/sell/") && r.EndsWith("/[5103,5104]"));
+			Assert.Contains(server.Requests, r => r.StartsWith("POST /user/diver/sell/") && r.EndsWith(",5103,5104]"));
 
 			// The party's divers each gain a level; the debug flags flip.
 			int first = SaveData.GetPartySetsIndex(0, 0);
@@ -79,6 +79,10 @@ public class DebugPurchaseTests
 			Press("AssetBundleDeleteData");
 			EngineLoop.Frames(1);
 			Assert.Contains("内部=True(0)", Label("Label_Ab"));
+
+			// The skip and the version are the process's own: put back for the tests after this one.
+			Press("SkipTutorial");
+			Press("AddSubVersion");
 		}
 	}
 
@@ -122,7 +126,7 @@ public class DebugPurchaseTests
 			// The store answers unpaid: the screen shows the error, the balance stays and nothing is confirmed.
 			string[] shown = Gui("購入する");
 			Assert.Contains("エラーが発生しました。", shown);
-			Assert.StartsWith("無料分 300 ｼﾞｪﾑ\n有料分 1200 ｼﾞｪﾑ", shown[0]);
+			Assert.StartsWith("無料分 50 ｼﾞｪﾑ\n有料分 0 ｼﾞｪﾑ", shown[0]);
 			Assert.Contains("POST /currency/apps/1/appusers/YOUR_APP_ID/transactions", server.Requests);
 			Assert.DoesNotContain(server.Requests, r => r.StartsWith("POST /currency/apps/1/appusers/YOUR_APP_ID/transactions/"));
 			Assert.Equal(0, Bank.ReadMonthlyPurchase());

@@ -46,7 +46,7 @@ public class FriendMenuTests
 	// What the stand-in got (it adds from its own thread under this lock).
 	static bool Sent(Server.StandInServer server, Func<string, bool> match)
 	{
-		lock (server.Requests) return server.Requests.Any(match);
+		return server.Requests.Any(match);
 	}
 
 	// The Nth of the same-named rows under a list, as the player's "name[N]" names it.
@@ -324,7 +324,7 @@ public class FriendMenuTests
 			EngineLoop.Frames(10);
 			GameObject.Find("Title").SendMessage("infoOkButtonCallback");
 			Assert.True(StandIn.Until(() => File.Exists(Path.Combine(save, "dldata", "xml_enemydata.dat"))));
-			lock (server.Requests) Assert.Equal(2, server.Requests.Count(r => r == "GET /patch/patch001.zip"));
+			Assert.Equal(2, server.Requests.Count(r => r == "GET /patch/patch001.zip"));
 		}
 	}
 }

@@ -103,8 +103,9 @@ namespace Player
 			}
 			case "requests":
 				if (server == null) break;
-				lock (server.Requests) {
-					for (; shown < server.Requests.Count; shown++) Console.WriteLine(server.Requests[shown]);
+				foreach (string r in server.Requests.Skip(shown)) {
+					Console.WriteLine(r);
+					shown++;
 				}
 				break;
 			case "field":

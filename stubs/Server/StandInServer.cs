@@ -20,9 +20,11 @@ namespace Server
 		public readonly string DataPath;
 		public readonly int Port;
 		public string Url { get { return "http://127.0.0.1:" + Port; } }
-		// What was asked, in order: "METHOD /path?query" and the body, for tests to check.
-		public readonly List<string> Requests = new List<string>();
-		public readonly List<string> Bodies = new List<string>();
+		// What was asked, in order: "METHOD /path?query" and the body, for tests to check (each a copy taken under the lock,
+		// as requests still come in on the listener's thread).
+		readonly List<string> requests = new List<string>(), bodies = new List<string>();
+		public List<string> Requests { get { lock (requests) return new List<string>(requests); } }
+		public List<string> Bodies { get { lock (requests) return new List<string>(bodies); } }
 		HttpListener listener;
 
 		public StandInServer(string dataPath, int port = 0)
@@ -61,9 +63,9 @@ namespace Server
 		void Answer(HttpListenerContext ctx)
 		{
 			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-			lock (Requests) {
-				Requests.Add(ctx.Request.HttpMethod + " " + ctx.Request.RawUrl);
-				Bodies.Add(body);
+			lock (requests) {
+				requests.Add(ctx.Request.HttpMethod + " " + ctx.Request.RawUrl);
+				bodies.Add(body);
 			}
 			byte[] reply = Find(ctx.Request.Url.AbsolutePath);
 			if (reply == null) {
