@@ -42,15 +42,18 @@ namespace UnityEngine
 
 		static object Slot(Type et, GameObject child) => et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : child.GetComponent(et);
 
+		static object Slot(Type et, Transform parent, string name, Type carried)
+		{
+			GameObject child = Child(parent, name);
+			if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
+			return Slot(et, child);
+		}
+
 		static void FillArray(object owner, FieldInfo f, Transform parent, int n, Type carried)
 		{
 			Type et = f.FieldType.GetElementType();
 			Array a = Array.CreateInstance(et, n);
-			for (int i = 0; i < n; i++) {
-				GameObject child = Child(parent, f.Name + i);
-				if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
-				a.SetValue(Slot(et, child), i);
-			}
+			for (int i = 0; i < n; i++) a.SetValue(Slot(et, parent, f.Name + i, carried), i);
 			f.SetValue(owner, a);
 		}
 
@@ -78,6 +81,11 @@ namespace UnityEngine
 								if (items[i] is not null) Fill(items[i], items[i].GetType(), Child(at, f.Name + i).transform, null);
 							}
 						else if (v is not null) Fill(v, v.GetType(), Child(at, f.Name).transform, null);
+						continue;
+					}
+					// A list the code made empty gets the slots its field[N] gives, as an array does.
+					if (v is System.Collections.IList { Count: 0 } list && !ft.IsArray && e != null && e.arrays.TryGetValue(f.Name, out int m)) {
+						for (int i = 0; i < m; i++) list.Add(Slot(et, at, f.Name + i, e.arrayTypes.GetValueOrDefault(f.Name)));
 						continue;
 					}
 					// An array of nulls only (a field initializer's size) counts as unset: each slot gets a blank child, as
