@@ -42,18 +42,15 @@ namespace UnityEngine
 
 		static object Slot(Type et, GameObject child) => et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : child.GetComponent(et);
 
-		static object Slot(Type et, Transform parent, string name, Type carried)
-		{
-			GameObject child = Child(parent, name);
-			if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
-			return Slot(et, child);
-		}
-
 		static void FillArray(object owner, FieldInfo f, Transform parent, int n, Type carried)
 		{
 			Type et = f.FieldType.GetElementType();
 			Array a = Array.CreateInstance(et, n);
-			for (int i = 0; i < n; i++) a.SetValue(Slot(et, parent, f.Name + i, carried), i);
+			for (int i = 0; i < n; i++) {
+				GameObject child = Child(parent, f.Name + i);
+				if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
+				a.SetValue(Slot(et, child), i);
+			}
 			f.SetValue(owner, a);
 		}
 
@@ -85,7 +82,12 @@ namespace UnityEngine
 					}
 					// A list the code made empty gets the slots its field[N] gives, as an array does.
 					if (v is System.Collections.IList { Count: 0 } list && !ft.IsArray && e != null && e.arrays.TryGetValue(f.Name, out int m)) {
-						for (int i = 0; i < m; i++) list.Add(Slot(et, at, f.Name + i, e.arrayTypes.GetValueOrDefault(f.Name)));
+						Type carried = e.arrayTypes.GetValueOrDefault(f.Name);
+						for (int i = 0; i < m; i++) {
+							GameObject child = Child(at, f.Name + i);
+							if (carried != null && child.GetComponent(carried) == null) child.AddComponent(carried);
+							list.Add(Slot(et, child));
+						}
 						continue;
 					}
 					// An array of nulls only (a field initializer's size) counts as unset: each slot gets a blank child, as
