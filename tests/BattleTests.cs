@@ -24,8 +24,9 @@ public class BattleTests
 	}
 
 	// A finger drags along three side-by-side gems of one colour (the party's colours first), one cell every 3 frames,
-	// each touch frame running without an exception (the frame gauge shows the chain); then frames run until the player's turn comes back or the battle stops
-	// for a popup or its end. Two gems only are the harmless mistake: the selection resets and the turn stays.
+	// each touch frame running without an exception (the frame gauge shows the chain); then frames run until the
+	// player's turn comes back or the battle stops for a popup or its end. Two gems only are the harmless mistake:
+	// the selection resets and the turn stays.
 	static void Move(int n = 3)
 	{
 		BlockObject[,] f = SingletonMonoBehaviour<GameFieldGemManager>.Instance.fieldBlocks;
