@@ -84,9 +84,10 @@ namespace UnityEngine
 						continue;
 					}
 					// An array of nulls only (a field initializer's size) counts as unset: each slot gets a blank child, as
-					// a scene fills the slots the editor showed; a null array stays empty.
-					if (v is Array a ? a.Cast<object>().Any(x => x is not null) : v is not null) continue;
-					if (e != null && e.arrays.TryGetValue(f.Name, out int n)) {
+					// a scene fills the slots the editor showed; a null array stays empty. So does a list the code made empty.
+					bool listed = e != null && e.arrays.ContainsKey(f.Name);
+					if (v is Array a ? a.Cast<object>().Any(x => x is not null) : v is not null && !(listed && v is System.Collections.IList { Count: 0 })) continue;
+					if (listed && e.arrays[f.Name] is int n) {
 						if (ft.IsArray || ft != et && n > 0) FillArray(owner, f, at, n, e.arrayTypes.GetValueOrDefault(f.Name));
 					} else if (ft.IsArray) FillArray(owner, f, at, (v as Array)?.Length ?? 0, null);
 					else if (ft != et) f.SetValue(owner, Activator.CreateInstance(ft));
