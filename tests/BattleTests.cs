@@ -91,7 +91,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void StageFourLostIsContinuedWithTheTicketThenGivenUpAndTheResultSaysNotCleared()
+	public void StageFourLostIsContinuedWithTheTicketThenWithDCThenGivenUpAndTheResultSaysNotCleared()
 	{
 		using (var server = StandIn.StartToHome()) {
 			StartStage("m_buttons3");
@@ -112,13 +112,21 @@ public class BattleTests
 			StandIn.Tap("GameSystem/Panel_Center_Center/PopupInGamePause(Clone)", "OnClick_Back");
 			Assert.True(StandIn.Until(() => Field.GameStatus == GameFieldObject.GAME_STATUS.INPUT));
 
-			// Lost again without a ticket, the continue is offered for currency: No, then giving up, leads to game over and its button to the map.
+			// Lost again without a ticket, the continue is bought with DC: the purchase, life restored, the reply's balance.
 			Move();
-			Answer("Continue for 5 DC? You have 50 DC.", "buttonNo");
+			Answer("Continue for 5 DC? You have 50 DC.", "buttonYes");
+			Answer("Really use 5 DC to continue?", "buttonYes");
+			Assert.True(StandIn.Until(() => Field.GameStatus == GameFieldObject.GAME_STATUS.INPUT));
+			Assert.Matches("^POST /game/shop/purchase/[^/]+/3/1/4/0$", server.Requests.Last(r => r.Contains("/game/shop/purchase/")));
+			Assert.Equal(2332, Field.diverManager.diver_manager.Hitpoint);
+
+			// Lost a third time: No, then giving up, leads to game over and its button to the map.
+			Move();
+			Answer("Continue for 5 DC? You have 45 DC.", "buttonNo");
 			Answer("Continue the battle?", "buttonYes");
 			StandIn.Tap("GameSystem/Panel_Center_Center/PopupInGameGameOver(Clone)/buttonNo", "OnClick");
 			Assert.True(StandIn.Until(() => GameObject.Find("menu_sub_root/StageSelectRoot(Clone)/scroll/map_root_01(Clone)") != null && !ServerClient.Instance.IsBusy()));
-			Assert.Matches("^POST /game/result/[^/]+/880001/0/1$", server.Requests.Last(r => r.Contains("/game/result/")));
+			Assert.Matches("^POST /game/result/[^/]+/880001/0/2$", server.Requests.Last(r => r.Contains("/game/result/")));
 		}
 	}
 }
