@@ -420,7 +420,7 @@ public class MenuUtil
 	//------------------------------------------------------------------------------
 	public static void	SpriteName( GameObject obj, string tag, string spriteName )
 	{
-		UISprite	spr		= ( tag == null ? obj.transform : obj.transform.Find( tag )).GetComponent<UISprite>();
+		UISprite	spr		= ( obj.transform.Find( tag )).GetComponent<UISprite>();
 
 		if( spr != null )
 		{

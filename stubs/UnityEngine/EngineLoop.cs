@@ -48,7 +48,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Timer> invokes = new List<Timer>();
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysNext = new HashSet<KeyCode>();
-		internal static int wwwInFlight;
+		internal static int wwwInFlight, wwwFinished;
 		internal static readonly object wwwLock = new object();
 		static bool inFrame;
 		static string pendingScene;
@@ -91,8 +91,9 @@ namespace UnityEngine
 		public static bool WaitIdle(int maxFrames = 600)
 		{
 			for (int i = 0; i < maxFrames; i++) {
+				int finished = wwwFinished;
 				Frame();
-				if (wwwInFlight == 0 && !coroutines.Exists(c => !c.done && c.wait is WWW w && !w.isDone)) return true;
+				if (wwwInFlight == 0 && wwwFinished == finished && !coroutines.Exists(c => !c.done && c.wait is WWW w && !w.isDone)) return true;
 			}
 			return false;
 		}

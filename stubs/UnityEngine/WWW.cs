@@ -60,6 +60,7 @@ namespace UnityEngine
 				done = true;
 				lock (EngineLoop.wwwLock) {
 					EngineLoop.wwwInFlight--;
+					EngineLoop.wwwFinished++;
 					Monitor.PulseAll(EngineLoop.wwwLock);
 				}
 			}
