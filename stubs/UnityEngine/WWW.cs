@@ -15,6 +15,7 @@ namespace UnityEngine
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
+		readonly int frame = EngineLoop.FrameCount; // as in Unity, a reply is seen no earlier than the next frame
 		byte[] data;
 		string err;
 		Texture2D tex;
@@ -66,11 +67,11 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
-		public string error => done ? err : null;
-		public byte[] bytes => done && data != null ? data : new byte[0];
-		public string text => done && data != null ? Encoding.UTF8.GetString(data) : "";
+		public bool isDone => done && EngineLoop.FrameCount > frame;
+		public float progress => isDone ? 1f : 0f;
+		public string error => isDone ? err : null;
+		public byte[] bytes => isDone && data != null ? data : new byte[0];
+		public string text => isDone && data != null ? Encoding.UTF8.GetString(data) : "";
 		public Texture2D texture {
 			get {
 				if (tex is null) {
