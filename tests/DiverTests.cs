@@ -79,6 +79,8 @@ public class DiverTests
 			Tap("menu_sub_root/powerup_check(Clone)/material_select/faceicon_tree/faceicon_connect_1");
 			TapRow("menu_sub_root/powerup_material_select(Clone)/scroll_offset/scroll/container", "faceicon_for_list_v2(Clone)", 7);
 			Tap("menu_sub_root/powerup_material_select(Clone)/btn_ok");
+			// Shiro (rarity 2, Lv 1, another attribute than Aka's) gives 200 EXP: type 11 of the reinforce table.
+			Assert.True(StandIn.Until(() => Label("menu_sub_root/powerup_check(Clone)/material_select/get_exp") == "EXP +200"));
 			// Shiro costs 1000 coins: with 999, OK does nothing.
 			SaveData.Data.Money = 999;
 			Tap("menu_sub_root/powerup_check(Clone)/btn_ok");
@@ -147,6 +149,16 @@ public class DiverTests
 	{
 		using (var server = Open("menu_party_diverlist")) {
 			string list = "menu_sub_root/diverlist(Clone)/scroll_offset/scroll/container", chosen = "menu_sub_root/diverlist(Clone)/sell/sell_info/select/exp_value";
+			// A diver's profile closes by its cancel button, and by the back key.
+			string profile = "menu_sub_root/scroll_side/diver_profile_window(Clone)";
+			TapRow(list, "faceicon_for_list_v2(Clone)", 0);
+			Tap(profile + "/_btnCancel", "OnClick");
+			Assert.True(StandIn.Until(() => GameObject.Find(profile) == null));
+			TapRow(list, "faceicon_for_list_v2(Clone)", 1);
+			Settle();
+			EngineLoop.PressKey(KeyCode.Escape);
+			Assert.True(StandIn.Until(() => GameObject.Find(profile) == null));
+
 			Tap("menu_sub_root/diverlist(Clone)/sell/btn_sell");
 			int divers = SaveData.Data.diverList.Count;
 			TapRow(list, "faceicon_for_list_v2(Clone)", 0);
@@ -154,6 +166,10 @@ public class DiverTests
 			TapRow(list, "faceicon_for_list_v2(Clone)", 9);
 			Assert.Equal("1/50", Label(chosen));
 			Tap("menu_sub_root/diverlist(Clone)/sell/sell_info/btn_ok");
+			string popup = "menu_sub_root/common_popup_2btn(Clone)/pos/prefabSubExchange(Clone)/";
+			Assert.True(StandIn.Until(() => Label(popup + "_lblText") == SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell_info")));
+			Assert.Equal("100", Label(popup + "_lblCoin"));
+			Assert.Equal("5", Label(popup + "_lblPoint"));
 			Tap("menu_sub_root/common_popup_2btn(Clone)/pos/btn_yes");
 			Assert.True(StandIn.Until(() => SaveData.Data.Money == 12600));
 			Assert.EndsWith("/[5010]", Request(server, "POST /user/diver/sell/"));
