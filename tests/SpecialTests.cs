@@ -91,9 +91,12 @@ public class SpecialTests
 			Assert.True(Asked(server, "POST /game/eventstage/list/get/master/week/"));
 			Assert.Equal("Weekly Coin Quest", Label(Levels + "/title/subject"));
 			Assert.True(Asked(server, "GET /game/eventstage/list/get/grade/week/", "/201"));
+			// Hardest first: the hard level greyed until the ones below are cleared, the easy one open.
+			Assert.True(Find(Levels + "/m_scrollObject/listObj2(Clone)[0]/overlap").activeSelf);
+			Assert.False(Find(Levels + "/m_scrollObject/listObj2(Clone)[2]/overlap").activeSelf);
 			Tap(Levels + "/m_scrollObject/listObj2(Clone)[2]");
 			Briefing();
-			Assert.True(Asked(server, "POST /game/eventstage/start/week/", "/2013/0/0/0/0/0"));
+			Assert.True(Asked(server, "POST /game/eventstage/start/week/", "/2011/0/0/0/0/0"));
 		}
 	}
 
@@ -197,7 +200,7 @@ public class SpecialTests
 			Tap(Detail + "/buttonReward");
 			string rows = "menu_sub_root/ranking_reward(Clone)/listItemContainer/prefabListItem0(Clone)";
 			Assert.Equal("Winning team", Label(rows + "/item_list/get_01/txt"));
-			Assert.True(Asked(server, "POST /rankingstage/detail/get/reward/", "/10/1"));
+			Assert.True(Asked(server, "POST /rankingstage/detail/get/reward/", "/11/1"));
 			Tap("menu_sub_root/ranking_reward(Clone)", "CallbackOverall");
 			Assert.Equal("2nd-10th", Label(rows + "[1]/item_list/get_01/txt"));
 		}
