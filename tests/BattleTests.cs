@@ -106,11 +106,16 @@ public class BattleTests
 			Assert.Null(GameObject.Find("GameSystem/Panel_Center_Center/PopupInGameLoseAnim(Clone)"));
 			Assert.Null(GameObject.Find("GameSystem/Panel_Center_Center/PopupInGame2Btn(Clone)"));
 
-			// The pause popup resumes the battle.
+			// The pause popup's No button resumes the battle; so does the back key, which (the pause button's) opened it again.
 			StandIn.Tap("GameFieldUIManager/buttonPause", "OnClick");
 			Assert.Equal(GameFieldObject.GAME_STATUS.POPUP_UI, Field.GameStatus);
-			StandIn.Tap("GameSystem/Panel_Center_Center/PopupInGamePause(Clone)", "OnClick_Back");
+			StandIn.Tap("GameSystem/Panel_Center_Center/PopupInGamePause(Clone)/buttonNo", "OnClick");
 			Assert.True(StandIn.Until(() => Field.GameStatus == GameFieldObject.GAME_STATUS.INPUT));
+			foreach (var status in new[] { GameFieldObject.GAME_STATUS.POPUP_UI, GameFieldObject.GAME_STATUS.INPUT }) {
+				EngineLoop.Frames(30);
+				EngineLoop.PressKey(KeyCode.Escape);
+				Assert.True(StandIn.Until(() => Field.GameStatus == status));
+			}
 
 			// Lost again without a ticket, the continue is bought with DC: the purchase, life restored, the reply's balance.
 			Move();
@@ -123,7 +128,7 @@ public class BattleTests
 			// Lost a third time: No, then giving up, leads to game over and its button to the map.
 			Move();
 			Answer("Continue for 5 DC? You have 45 DC.", "buttonNo");
-			Answer("Continue the battle?", "buttonYes");
+			Answer("Give up the battle?", "buttonYes");
 			StandIn.Tap("GameSystem/Panel_Center_Center/PopupInGameGameOver(Clone)/buttonNo", "OnClick");
 			Assert.True(StandIn.Until(() => GameObject.Find("menu_sub_root/StageSelectRoot(Clone)/scroll/map_root_01(Clone)") != null && !ServerClient.Instance.IsBusy()));
 			Assert.Matches("^POST /game/result/[^/]+/880001/0/2$", server.Requests.Last(r => r.Contains("/game/result/")));

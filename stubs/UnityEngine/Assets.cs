@@ -85,7 +85,7 @@ namespace UnityEngine
 						// above this object with the nearest ArgType as its argument.
 						string[] parts = lr[1].TrimEnd(')').Split('(', '.');
 						e.events.Add(new[] { lr[0], parts[0], parts[1], parts.Length > 2 ? parts[2] : "" });
-					} else if (lr.Length > 1) e.refs[lr[0]] = lr[1];	// "field=path": the object at that path ("." itself)
+					} else if (lr.Length > 1) e.refs[lr[0]] = lr[1];	// "field=path": the object at that path ("." itself); a string field: that text
 					else if (FindType(n) is Type t) e.types.Add(t);
 					else Debug.LogWarning("assets.txt: unknown component type " + n);
 				}
@@ -154,7 +154,7 @@ namespace UnityEngine
 			return go;
 		}
 
-		// The entry's children with their components first, then its own components; then the wired events.
+		// The entry's children with their components first, then its own components; then the wired events and texts.
 		internal static void Build(GameObject go, Entry e)
 		{
 			BuildTree(go, e);
@@ -189,6 +189,9 @@ namespace UnityEngine
 				}
 				list.Add(del);
 			}
+			foreach (var r in e.refs)
+				foreach (Component c in go.components)
+					if (c.GetType().GetField(r.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f && f.FieldType == typeof(string)) f.SetValue(c, r.Value);
 		}
 
 		static Component Above(GameObject go, string type)
