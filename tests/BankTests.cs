@@ -74,6 +74,24 @@ public class BankTests
 	}
 
 	[Fact]
+	public void AConfirmWithoutTheStoresReceiptIsRefused()
+	{
+		using (var server = Start(User + "/transactions", "{\"status\":\"ok\",\"transaction_id\":\"tx-9\"}")) {
+			long error = 0;
+			string paid = null;
+			GallerexEventManager.purchaseErrorEvent = (code) => error = code;
+			GallerexEventManager.purchaseSuccessEvent = (transaction) => paid = transaction;
+			DataStore.WriteTransaction("tx-9");
+			// As a native plug-in's message would reach it.
+			GallerexBridge.Instance.gameObject.SendMessage("ConfirmPurchase");
+			EngineLoop.WaitIdle();
+			Assert.Contains("POST /currency/apps/1/appusers/app-user-1/transactions/tx-9", server.Requests);
+			Assert.Null(paid);
+			Assert.Equal(ErrorCode.PURCHASE_NOT_RIGHT_RECEIPT_DATA, error);
+		}
+	}
+
+	[Fact]
 	public void ContinuePurchaseWithNothingPendingIsAFinalError()
 	{
 		using (var server = Start()) {

@@ -74,9 +74,16 @@ public class ShopTests
 		return next;
 	}
 
+	// The gacha screen, a look at the normal tab through the header's tabs as the player taps them, then the rare draw.
 	static void OpenGacha()
 	{
+		const string Tabs = "menu_sub_root/menu_gacha_root(Clone)/gacha_header(Clone)/tabs/pos/";
 		Tap("Menu/m_FooterRoot", "OnClickTabGacha");
+		Tap(Tabs + "tab_normal", "OnClick");
+		GachaRoot gacha = At("menu_sub_root/menu_gacha_root(Clone)").GetComponent<GachaRoot>();
+		Assert.True(StandIn.Until(() => gacha.curTab == gacha.tabNormal && !gacha.bTabMoving));
+		Tap(Tabs + "tab_rare", "OnClick");
+		Assert.True(StandIn.Until(() => gacha.curTab == gacha.tabRare && !gacha.bTabMoving));
 		Tap("menu_sub_root/menu_gacha_root(Clone)/gacha_window(Clone)[0]/_objGrid/2/buttons", "onButton01");
 	}
 

@@ -2,7 +2,8 @@
 // 127.0.0.1 that answers every request by the JSON file under the data folder whose path matches
 // the longest leading part of the request path (the query and any SID@TOKEN segment left out);
 // a path naming a folder under data/patch/ (with or without .zip) gets that folder as a zip of its
-// files, each encrypted with the game's DCrypt, as the title's download expects.
+// files, each encrypted with the game's DCrypt, as the title's download expects; the platform refuses
+// a purchase confirm (POST .../transactions/ID) that carries no store receipt, with its bad-receipt code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace Server
@@ -68,7 +70,9 @@ namespace Server
 				bodies.Add(body);
 			}
 			byte[] reply = Find(ctx.Request.Url.AbsolutePath);
-			if (reply == null) {
+			if (Regex.IsMatch(ctx.Request.Url.AbsolutePath, "/transactions/[^/]*$") && !Regex.IsMatch(body, "(^|&)receipt=[^&]")) {
+				reply = Encoding.UTF8.GetBytes("{\"status\":\"ng\",\"error\":{\"code\":10120107}}");
+			} else if (reply == null) {
 				ctx.Response.StatusCode = 404;
 				reply = Encoding.UTF8.GetBytes("{\"status\":\"ng\",\"error\":{\"code\":404}}");
 			}
