@@ -19,7 +19,7 @@ public class AnimationTweenOnStart : MonoBehaviour
 	
 	void traverseReset(GameObject obj)
 	{
-		UITweener[] tweenlist = FindObjectsOfType(typeof(UITweener)) as UITweener[];
+		UITweener[] tweenlist = obj.GetComponents<UITweener>();
 		foreach(UITweener tween in tweenlist) {
 			// Each tween starts again from its beginning value.
 			tween.ResetToBeginning();
