@@ -162,13 +162,13 @@ public static class ApplicationPath
 				// android.content.Context#getExternalFilesDir()
 				// "/mnt/sdcard/Android/data/パッケージ名/files"を取得
 				using (var externalFilesDir = activity.Call<AndroidJavaObject>("getExternalFilesDir", null)) {
-					_externalFilesDir = externalFilesDir.Call<string>("getCanonicalPath");
+					_externalFilesDir = externalFilesDir != null ? externalFilesDir.Call<string>("getCanonicalPath") : null;
 				}
 
 				// android.content.Context#getExternalCacheDir()
 				// "/mnt/sdcard/Android/data/パッケージ名/cache"を取得
 				using (var externalCacheDir = activity.Call<AndroidJavaObject>("getExternalCacheDir")) {
-					_externalCacheDir = externalCacheDir.Call<string>("getCanonicalPath");
+					_externalCacheDir = externalCacheDir != null ? externalCacheDir.Call<string>("getCanonicalPath") : null;
 				}
 			}
 		}
