@@ -107,7 +107,11 @@ public class AssetFileManager : SingletonMonoBehaviour<AssetFileManager>
 		DirectoryInfo dirIn = new DirectoryInfo(_storagePath);
 		if (dirIn.FullName != dirEx.FullName && dirEx.Exists)
 		{
-			if (dirIn.GetFiles().Length < dirEx.GetFiles().Length || dirIn.LastWriteTime < dirEx.LastWriteTime)
+			if (!dirIn.Exists)
+			{
+				_storagePath = dirEx.FullName;
+			}
+			else if (dirIn.GetFiles().Length < dirEx.GetFiles().Length || dirIn.LastWriteTime < dirEx.LastWriteTime)
 			{
 				_storagePath = dirEx.FullName;
 				Directory.Delete(dirIn.FullName, true); // 事実上の削除
