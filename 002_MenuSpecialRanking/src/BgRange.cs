@@ -125,12 +125,13 @@ public class BgRange : MonoBehaviour {
             triangles[id2 + 5] = id;
         }
 	        
-        // The mesh is not cleared first, so assigning vertices must not leave old indices pointing
+        // The mesh is cleared first, so assigning vertices does not leave old indices pointing
         // past the new vertex count.
+        mesh.Clear();
         mesh.vertices = vertices;
+         mesh.SetIndices(triangles, MeshTopology.Triangles, 0);  
 		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();
-         mesh.SetIndices(triangles, MeshTopology.Triangles, 0);  
 		
 		meshFilter.sharedMesh = mesh;
 		meshFilter.sharedMesh.name = "SimpleMesh";
