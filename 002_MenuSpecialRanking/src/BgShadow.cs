@@ -84,7 +84,7 @@ public class BgShadow : MonoBehaviour {
 	/// </summary>
 	public void End()
 	{
-		int vertex_num = vertexList.Count;
+		int vertex_num = vertexList.Count / 4;
 		if(vertex_num == 0) return;
 
         vertices = new Vector3[vertex_num * 4];
