@@ -99,7 +99,7 @@ public class ButtonsObject : MonoBehaviour
 				}
 				// Reuses the button callback with backButtonIdx, as if that numbered button had
 				// been pressed.
-				callBack(backButtonIdx, callBackParam);
+				if( Test() )	callBack(backButtonIdx, callBackParam);
 
 				bTap = false;
 			}
