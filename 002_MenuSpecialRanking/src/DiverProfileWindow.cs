@@ -848,8 +848,15 @@ public class DiverProfileWindow : MonoBehaviour
 		MenuUtil.Active(base.gameObject, "pos/common_popup_okbtn_small", false);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 		Menu.Instance.ActiveFooter(true);
-		// Needs callBack to be set. It is called here with no null check.
-		this.callBack(0, 0);
+		// Without a callBack the window closes itself, as closePopup does.
+		if (this.callBack != null)
+		{
+			this.callBack(0, 0);
+		}
+		else
+		{
+			Menu.MenuSubRoot.ClosePopup();
+		}
 	}
 
 	/// <summary>
