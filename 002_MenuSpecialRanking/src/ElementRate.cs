@@ -55,6 +55,7 @@ public class ElementRate : RateUpSkill {
 			case LeaderSkillType.ELEMENT_ATK_HEAL:			// 撃A・回B
 			case LeaderSkillType.ELEMENT_LIFE_HEAL:		// 魔A・回B
 			case LeaderSkillType.HEAL_N:					// 回FFF
+			case LeaderSkillType.BOOST_N:				// 撃回魔
 				r *= BaseElementRate(elem, elemSub);
 				break;
 			case LeaderSkillType.ELEMENT2_HEAL_N:			// 回A/B
