@@ -25,6 +25,7 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 
 
 	private int[] guardBlockCount     = new int[GUARD_NUM];		// 敵の攻撃ブロック数(盾数カウント)
+	private bool[] guardIsBoss        = new bool[GUARD_NUM];
 	private Vector3[] guard_pos_base  = new Vector3[GUARD_COUNT_NUM];	// ガード数表示の座標
 	private bool se_guard_set;
 	private bool se_break_set;
@@ -111,6 +112,7 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 		// the count stays 11.
 		int disp_guard_cnt = Mathf.Min( guardBlockCount[index] , GUARD_COUNT_NUM );
 		bool is_boss = SingletonMonoBehaviour<GameSystem>.Instance.enemy_manager.IsBoss(enemy_guid);
+		guardIsBoss[index] = is_boss;
 		if (is_boss) {
 			if (guardLogo == null) {
 				//ガードロゴの制作
@@ -302,6 +304,7 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 		// Markers at positions at or above the new displayed count get a break effect and are
 		// destroyed; lower ones are kept and then re-spaced.
 		int disp_guard_count = Mathf.Min (guardBlockCount[enemy_index], GUARD_COUNT_NUM);
+		if (guardIsBoss[enemy_index]) {
 		for (int i = 0; i < GUARD_COUNT_NUM; ++i) {
 			if (disp_guard_count <= i && guardCount [i] != null) {
 				SingletonMonoBehaviour<GameFieldEffectManager>.Instance.CreateEffect(
@@ -310,9 +313,9 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 				guardCount [i] = null;
 			}
 		}
-		// The boss markers are re-spaced on every call, even when enemy_index belongs to a minor
-		// enemy.
+		// The boss markers are re-spaced only when enemy_index belongs to the boss.
 		sort_guard_count (true, enemy_index, disp_guard_count);
+		}
 
 		int start = (enemy_index * GUARD_COUNT_NUM);
 
