@@ -26,6 +26,7 @@ public class EnemyAttackBlockPowerUp : EnemyAttack
     private GameObject pfIcon;	// アイコンプレハブ
     private GameObject powerUpLogo = null;    // パワーアップアイコンゲームオブジェクト
     private GameObject powerUpCount = null;   // パワーアップ数ゲームオブジェクト
+    private int powerUpCountIndex = -1;       // パワーアップ数を表示している敵インデックス
     private GameObject[] powerUpCountS = new GameObject[POWER_UP_NUM];  // パワーアップ数ゲームオブジェクト
     private bool se_power_up_set = false;     // パワーアップSE(一度だけ鳴らす)
     private bool se_break_set = false;        // パフォーマンス用パワーアップ解除SE(一度だけ鳴らす)
@@ -156,6 +157,7 @@ public class EnemyAttackBlockPowerUp : EnemyAttack
                 if (icon != null)
                 {
                     powerUpCount = icon;
+                    powerUpCountIndex = e_index;
                     // The rate becomes active only when the counter display is first created, and
                     // it stays until the count drops to zero.
                     powerUpRate[e_index] = powerUpRateSet;
@@ -263,7 +265,10 @@ public class EnemyAttackBlockPowerUp : EnemyAttack
             GameObject effect = SingletonMonoBehaviour<GameFieldEffectManager>.Instance.CreateEffect(GameFieldEffectManager.EFFECT_ID.ENEMY_GUARD_BREAK, ePos, ELEMENT.WHITE);
             // Reads the icon's position even though the icon is already queued for deletion,
             // because it is not destroyed until a later update.
-            effect.transform.position = icon.transform.position;
+            if (icon != null)
+            {
+                effect.transform.position = icon.transform.position;
+            }
             if (powerUpBlockCount[e_index] <= 0)
             {
                 // SE
@@ -298,7 +303,7 @@ public class EnemyAttackBlockPowerUp : EnemyAttack
         if (powerUpBlockCount[enemy_index] <= 0)
         {
             // 強化終了
-            if (powerUpCount != null)
+            if (powerUpCount != null && powerUpCountIndex == enemy_index)
             {
                 SingletonMonoBehaviour<GameFieldEffectManager>.Instance.CreateEffect(GameFieldEffectManager.EFFECT_ID.ENEMY_GUARD_BREAK, powerUpCount.transform.position, ELEMENT.WHITE);
                 GameObject.Destroy(powerUpCount);
