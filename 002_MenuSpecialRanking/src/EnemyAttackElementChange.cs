@@ -30,6 +30,7 @@ public class EnemyAttackElementChange : EnemyAttack {
     {
         EnemyObject enemy = SingletonMonoBehaviour<GameSystem>.Instance.enemy_manager.GetEnemy(enemyGUID);
         Texture mt = null;
+        ELEMENT oldElement = enemy.Element;
 
         enemy.ImageID = imageID;
 
@@ -82,11 +83,11 @@ public class EnemyAttackElementChange : EnemyAttack {
                   enemy.IsElementSpriteUpdate = true;
               }, 0, 20);
 
-            enemy.enemy_disp.ShowElementChangeAnimation(enemy.Element, changeElement);
+            enemy.enemy_disp.ShowElementChangeAnimation(oldElement, changeElement);
         }));
 
-        // enemy.Element is switched right away, before the tween ends; the animation above reads
-        // the new value because it runs later.
+        // enemy.Element is switched right away, before the tween ends; the animation above uses
+        // the element saved before the switch.
         enemy.enemy_disp.SetElementChangeSprite(enemy.Element, changeElement);
         enemy.IsElementSpriteUpdate = false;
         enemy.Element = changeElement;
