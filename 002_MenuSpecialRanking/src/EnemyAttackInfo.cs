@@ -16,6 +16,7 @@ public class EnemyAttackInfo
     private GameObject score_root;
 	int dispEnemyID;
 	int dispEnemyGUID;
+	int dispBalloonEnemyID;
 
 	public EnemyAttackInfo()
 	{
@@ -114,14 +115,14 @@ public class EnemyAttackInfo
         if (show)
         {
             //台詞を表示
-            dispEnemyID = enemyID;
+            dispBalloonEnemyID = enemyID;
             balloon_label.text = text;
             balloon_root.GetComponent<Animator>().SetBool("show", true);
         }
         else
         { //台詞を消す
             // The balloon has no guid, so any enemy with the same id can clear it.
-            if (dispEnemyID == enemyID
+            if (dispBalloonEnemyID == enemyID
                 || enemyID < 0)
             { //台詞を消去すべき対象
                 balloon_label.text = string.Empty;
