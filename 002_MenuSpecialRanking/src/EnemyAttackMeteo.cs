@@ -571,6 +571,7 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
 		// showEffect before the delayed countdown starts.
 		UpdateMeteoBlock(count, 0, showEffect);
 		
+		isChangeField = true;
 		int i;
 		for (i=0;i < turn;i++)
 		{
