@@ -11,6 +11,9 @@ public class EnemyAttackSealGoddess : EnemyAttack
 
 	/// <summary>女神封印ターン</summary>
 	private int sealTurn = 3;
+
+	/// <summary>設定された女神封印ターン</summary>
+	private int sealTurnConfig = 3;
 	#endregion フィールド変数
 
 
@@ -29,6 +32,7 @@ public class EnemyAttackSealGoddess : EnemyAttack
 	{
 		// csvから値設定
 		this.sealTurn = (param == 0) ? this.sealTurn : param;
+		this.sealTurnConfig = (param == 0) ? this.sealTurnConfig : param;
 	}
 
 	public override void SetEnemyAttackStart()
@@ -36,6 +40,7 @@ public class EnemyAttackSealGoddess : EnemyAttack
 		// 女神封印状態にする。
 		DiverManager diverManager = SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager;
 		diverManager.AddPlayerCondition(DiverManager.PlayerCondition.SealGoddess);
+		this.sealTurn = this.sealTurnConfig;
 		diverManager.SetSealTurnCount(this.sealTurn);
 
 		// 女神表示を消す。
