@@ -272,9 +272,12 @@ public class EnemyAttackVoid : EnemyAttack
 	// リストア
 	override public void Restore()
 	{
-		// Deleted entries get effects too, but update and ReleaseAttackBlock skip them.
+		// Deleted entries get no effects; update and ReleaseAttackBlock skip them as well.
 		foreach(voidInfo info in voidList)
 		{
+			if(info.is_delete)
+				continue;
+
 			//grid位置
 			Vector2 position = SingletonMonoBehaviour<GameFieldParam>.Instance.getLocalPosition(info.px, info.py);
 			
