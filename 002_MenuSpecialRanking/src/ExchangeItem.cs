@@ -99,6 +99,7 @@ public class ExchangeItem : MonoBehaviour
 			_remainObject.SetActive(true);
 			_lblRemain.text = string.Format("残り{0}個", info.remain);
 		}
+		else _remainObject.SetActive(false);
 
 		if (info.bSale > 0) 
 		{
@@ -107,6 +108,7 @@ public class ExchangeItem : MonoBehaviour
 			_lblPrice.text = string.Format("{0}{1}", _strSale, _lblPrice.text);
 			_lblSale.text = string.Format("{0}{1}", info.sale.ToString(), _strPoint);
 		}
+		else _saleObject.SetActive(false);
 		if (!string.IsNullOrEmpty(info.content))
 		{
 			_lblDesc.text = info.content;
