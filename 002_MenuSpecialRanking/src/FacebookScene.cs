@@ -331,6 +331,7 @@ public class FacebookScene : MonoBehaviour
 			{
 				if(getMyProfileResult.Error != null)
 				{
+					state = State.Error;
 				}
 				else
 				{
@@ -531,7 +532,7 @@ public class FacebookScene : MonoBehaviour
 		}
 
 		FB.AppRequest(
-			"message",
+			message,
 			OGActionType.Send,
 			"FACEBOOK_OBJECT_ID",
 			ids,
