@@ -275,18 +275,19 @@ public class FriendScoreRankManager {
 		}
 		int rank = 0;
 		long lastscore = 0;
+		int lastrank = 0;
 
 		foreach ( FriendRankInfo finfo in friendList ) {
 			// Equal scores share a rank: e.g. scores 900, 900, 800 give ranks 0, 0, 2. A score of
 			// 0 never ties.
 			if ( lastscore > 0 && lastscore == finfo.hi_score ) {
-				rank--;
-				finfo.rank = rank;
+				finfo.rank = lastrank;
 			} else {
 				finfo.rank = rank;
 			}
 			rank++;
 			lastscore = finfo.hi_score;
+			lastrank = finfo.rank;
 		}
 
 		ScrollViewController svc = m_friendRanking.GetScrollViewController();
