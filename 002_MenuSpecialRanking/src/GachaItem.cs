@@ -331,7 +331,7 @@ public class GachaItem : MonoBehaviour {
 
 	string getGachaIcon(int index) {
 		string[] icon_id = new string[]{"img_gachapoint", "img_gem"};
-		return ((eType == Type.Normal) ? icon_id[0]: icon_id[1]);
+		return ((eType == Type.Normal || eType == Type.NormalEvent) ? icon_id[0]: icon_id[1]);
 	}
 
 	public void selectCallback(int i, int param) {
