@@ -600,10 +600,10 @@ public class GachaRoot : MonoBehaviour
             }
             else
             {
-                // The connection is not active: the code goes straight to the event screen without
-                // a result list. Save and hide still run below.
-                SubSeq = 3;
+                // The connection is not active: the error popup is shown instead of the event
+                // screen. Save and hide still run below.
                 Menu.Instance.WaitButtonLock(false);
+                callErrorPopup((int)ERROR_ID.NETWORK_ERROR, (int)GACHA_SEQ.SELECT, 1);
             }
 
             // This runs on every frame while waiting on the request, not only once when it
