@@ -199,8 +199,10 @@ public class GachaWindow : MonoBehaviour
         }
         else
         {
+            initItems();
             _noList.SetActive(true);
             _arrows.gameObject.SetActive(false);
+            _pageControl.gameObject.SetActive(false);
         }
     }
 
