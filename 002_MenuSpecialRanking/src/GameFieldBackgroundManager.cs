@@ -73,8 +73,9 @@ public class GameFieldBackgroundManager : GameFieldManager<GameFieldBackgroundMa
 			});
 			// The fade layer gets the previous wave's texture, so it must load before
 			// currentTextureName is overwritten below.
-			grm.LoadTexture(currentTextureName, delegate {
-				textureBgAnim.mainTexture = grm.Texture(currentTextureName);
+			var prevTextureName = currentTextureName;
+			grm.LoadTexture(prevTextureName, delegate {
+				textureBgAnim.mainTexture = grm.Texture(prevTextureName);
 			});
 			foreach(var t in textureBgAnim.GetComponents<UITweener>()) {
 				t.ResetToBeginning();
