@@ -97,9 +97,8 @@ public class GameFieldEffectManager : SingletonMonoBehaviour<GameFieldEffectMana
         effectDtoE[2] = Resources.Load("INGame/PtclMoveAttack_b") as GameObject;
         effectDtoE[3] = Resources.Load("INGame/PtclMoveAttack_g") as GameObject;
         effectDtoE[4] = Resources.Load("INGame/PtclMoveAttack_p") as GameObject;
-		// effectDtoE[6] is never loaded, so a diver-to-enemy effect for element index 6 spawns
-		// nothing.
 		effectDtoE[5] = Resources.Load("INGame/PtclMoveAttack_h") as GameObject;
+		effectDtoE[6] = Resources.Load("INGame/PtclMoveAttack_7") as GameObject;
 
         effectBreak[0] = Resources.Load("INGame/FX_Gem_Break_w") as GameObject;
         effectBreak[1] = Resources.Load("INGame/FX_Gem_Break_r") as GameObject;
