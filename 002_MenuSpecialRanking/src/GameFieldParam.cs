@@ -167,7 +167,7 @@ public class GameFieldParam : SingletonMonoBehaviour<GameFieldParam>
         if(tx < 0 || indexX >= PUZZLE_GRID_MAX_X) indexX = -1;
 
         int indexY = (int)ty;
-        if (ty < 0 || indexY >= PUZZLE_GRID_MAX_Y) indexY = -1;
+        if (ty < 0 || indexY >= PUZZLE_GRID_MAX_Y - 1) indexY = -1;
         
         return new Vector2(indexX, indexY);
     }
