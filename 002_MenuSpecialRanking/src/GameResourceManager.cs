@@ -169,7 +169,7 @@ public class GameResourceManager : UnitySingleton<GameResourceManager>
         {
             // Only the first request releases the bundle after loading, because the loaded asset
             // is kept by the resource manager. Later calls do not add a second release.
-            loadEndEvent += () => resourceManager.ReleaseAssetBundle(fileName + targetSuffix);
+            loadEndEvent += () => resourceManager.ReleaseAssetBundle(fileName + SPRITE_EXT + targetSuffix);
         }
         // For sprites the load key includes ".png", so IsLoaded must be passed the name with the
         // extension. The state check above, however, uses the name without it.
