@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using Gallerex.Sdk.Util;
 public class GameSystemData : MonoBehaviour {
 		public int ComboBlockNum { get; set; }
@@ -53,7 +54,7 @@ public class GameSystemData : MonoBehaviour {
 		}
 	
 		float getFloat(XmlDocument doc, string tag) {
-				return float.Parse(getString(doc, tag));
+				return float.Parse(getString(doc, tag), CultureInfo.InvariantCulture);
 		}
 		
 		public void Load() {
@@ -94,7 +95,7 @@ public class GameSystemData : MonoBehaviour {
 										// no slot and is skipped.
 										ELEMENT element = ElementUtil.Element(child.Name);
 										if ( element != ELEMENT.ANY ) {
-												GemCreateRateData.rate[(int)element] = float.Parse(child.InnerText);
+												GemCreateRateData.rate[(int)element] = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
 										}
 								}
 						}
