@@ -1454,9 +1454,11 @@ public class MapData : MonoBehaviour {
             jsonStage.star1_score = stage.star1_score;
             jsonStage.star2_score = stage.star2_score;
             jsonStage.star3_score = stage.star3_score;
-            // The skill charge ticket fields are read on load but not copied here, so a written
-            // file carries their default value of 0.
+            // The skill charge ticket fields are copied as read on load.
             jsonStage.continue_cost = stage.continue_cost;
+            jsonStage.skill_charge_ticket_enable_flag = stage.skill_charge_ticket_enable_flag;
+            jsonStage.skill_charge_ticket_limit_count = stage.skill_charge_ticket_limit_count;
+            jsonStage.skill_all_charge_ticket_limit_count = stage.skill_all_charge_ticket_limit_count;
             stageInfoJson.GAME_DATA.gameDataStage.Add(jsonStage);
 
         }
