@@ -370,7 +370,7 @@ public class MenuCampaignRoot : MonoBehaviour {
 				SubSeq++;
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 			}
-		} else if ( (param >= (int)C_SEQ.SELECT) && (param < (int)C_SEQ.SEND_CODE) && (SubSeq == 1) ){
+		} else if ( (param >= (int)C_SEQ.SELECT) && (param < (int)C_SEQ.SEND_CODE) && (SubSeq == 1) && (Seq != (int)C_SEQ.SEND_CODE) ){
 			if(param == (int)C_SEQ.SELECT) {
 				ChangeScreen("back_to_menu");
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
