@@ -191,13 +191,13 @@ public class MenuDataTransferRoot : MonoBehaviour
 			break;
 
 		case 1:
-			// Waits while the request is busy. A transport error skips the result check and goes
-			// straight on to SubSeq 2, opening the result popup.
+			// Waits while the request is busy. A transport error skips the result check and opens
+			// the network error popup, returning to SELECT with SubSeq 1.
 			if( SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() == false )
 			{
 				if( SingletonMonoBehaviour<ServerClient>.Instance.IsError() == true )
 				{
-					SubSeq ++;
+					callErrorPopup( (int)ERROR_ID.NETWORK_ERROR, 0, 1 );
 				}
 				else
 				{
@@ -352,7 +352,7 @@ public class MenuDataTransferRoot : MonoBehaviour
 		// 10..99998 come from the result popup.
 		if( param >= 0 && param < 10 )
 		{
-			if( SubSeq == 1 )
+			if( Seq == (int)SEQ.SELECT && SubSeq == 1 )
 			{
 				if( param == 0)
 				{
