@@ -770,7 +770,8 @@ public class MenuEvolveRoot : MonoBehaviour {
 		if( ServerClient.Instance.ConnectActive ){
 			if( !ServerClient.Instance.IsBusy() ){
 				if( ServerClient.Instance.IsError() ){
-					SubSeq++;	// テストとして先へ
+					Menu.Instance.WaitButtonLock( false, -1 );
+					callErrorPopup( (int)ERROR_ID.NETWORK_ERROR );
 				}else{
 					SubSeq++;
 				}
@@ -1334,7 +1335,8 @@ public class MenuEvolveRoot : MonoBehaviour {
 				// locks.
 				if( SubSeq == 1 ){
 					bool isPartyOK = isEvolvePartyCost( diversID[baseIndex] );
-					bool isRouteOK = isEvolveCheckOk( diversID[baseIndex] );
+					bool isRouteOK = ( RootController.Instance.diverData.DiverSets[SaveData.GetDiverInfoIndex(diversID[baseIndex]).DiverID].param_promote_evolve_flag == 1 )
+						? isEvolveGemCheckOk( diversID[baseIndex] ) : isEvolveCheckOk( diversID[baseIndex] );
 					bool isMoneyOK = isMoney();
 					bool isUnLockOk = isUnLockCheckOk();
 
