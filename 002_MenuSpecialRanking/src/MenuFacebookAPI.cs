@@ -370,13 +370,15 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 					SubSeq = 8;
 					break;
 				}
-				// If the server answers without error but RESULT is not 1, nothing moves the step
-				// on, so the login stays in step 6 and the queue stalls.
+				// If the server answers without error but RESULT is not 1, the login also goes to
+				// step 8.
 				if(SCAPI_FacebookLogin.Data != null && SCAPI_FacebookLogin.Data.RESULT == 1){
 					ResultTable[Seq] = 1;
 					//ログイン成功したら認証情報をデバイスに保存しておく
 					LastAccessTable[Seq] = ServerClient.Instance.ServerTime;
 					Seq = (int)FB_SEQ.NONE;
+				}else{
+					SubSeq = 8;
 				}
 			}			
 			break;
@@ -421,8 +423,13 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 		case 2:
 			if(ServerClient.Instance.IsBusy() == false){
 				if(ServerClient.Instance.IsError()){
+					ResultTable[Seq] = -1;
+					ErrorTable[Seq] = (int)ERROR_ID.NETWORK_ERROR;
+					LastAccessTable[Seq] = ServerClient.Instance.ServerTime;
+					Seq = (int)FB_SEQ.NONE;
+					break;
 				}
-				// The server error branch is empty. Without RESULT 1 the logout stays in step 2,
+				// A server error ends the logout as failed. Without RESULT 1 the logout stays in step 2,
 				// even though the SDK session is already closed.
 				if(SCAPI_FacebookLogout.Data != null && SCAPI_FacebookLogout.Data.RESULT == 1){
 					myFBProfile = null;
@@ -776,8 +783,13 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 				
 				LastAccessTable[Seq] = ServerClient.Instance.ServerTime;
 				
-				// The search result is read without a null check once the server is idle. A RESULT
-				// of 0 leaves the step unchanged, so the queue stalls.
+				// A server error or missing data ends the request as failed.
+				if(ServerClient.Instance.IsError() || SCAPI_FriendSearch.Data == null){
+					ResultTable[Seq] = -1;
+					ErrorTable[Seq] = (int)ERROR_ID.NETWORK_ERROR;
+					Seq = (int)FB_SEQ.NONE;
+					break;
+				}
 				switch(SCAPI_FriendSearch.Data.RESULT){
 				case 0:
 					break;
