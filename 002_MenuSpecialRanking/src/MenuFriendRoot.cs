@@ -1956,10 +1956,11 @@ public class MenuFriendRoot : MonoBehaviour
                                 break;
 
                             // These three result codes all mean that no player was found. Any
-                            // other non-1 result leaves SubSeq at 1, so this state keeps polling.
+                            // other non-1 result is reported the same way.
                             case -9112:
                             case -9002:
                             case -1342:
+                            default:
                                 callErrorPopup((int)F_ERROR_ID.SEARCH_NO_FRIEND, Seq, 8);
                                 break;
 
@@ -2366,8 +2367,11 @@ public class MenuFriendRoot : MonoBehaviour
             return;
 
         // Excute Error
-        if (SingletonMonoBehaviour<ServerClient>.Instance.IsError())
+        if (SingletonMonoBehaviour<ServerClient>.Instance.IsError() && SingletonMonoBehaviour<ServerClient>.Instance.ErrorCode != (int)SCAPI_Base.RESULT_CODE.API_ERROR_FRIEND_APPLICATION_CUEUE_FULL)
+        {
+            callErrorPopup((int)F_ERROR_ID.NETWORK_ERROR, (int)FRIEND_SEQ.FB_PREFER, (int)FB_PREFER_SEQ.LIST_WAITE);
             return;
+        }
 
         var friendRequestResult = SCAPI_FriendRequest.Data;
         if (friendRequestResult == null)
