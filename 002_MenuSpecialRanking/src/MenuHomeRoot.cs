@@ -53,6 +53,7 @@ public class MenuHomeRoot : MonoBehaviour
 	private MenuUserSummaryCheck uscheck = null;
 	private bool bLock = false;
 	private bool bBackgroundApiCalled = false;
+	private bool bHomeInit = false;		// HOME画面初期化済みフラグ
 	private bool m_isExcuteGradeUpEvent = false; // 発生条件に当てはまる可能性があるので求めて結果を保持するためのフラグ
 	private DiversData.DiverData viewDiver = null;
 	private int oldMessageNo = -1;
@@ -524,6 +525,7 @@ public class MenuHomeRoot : MonoBehaviour
 		// after the 40-count pause.
 		SetWait( (int)HOME_SEQ.HOME , 40 );
 		SubSeq ++;
+		bHomeInit = true;
 	}
 	
 	/// <summary>
@@ -543,6 +545,10 @@ public class MenuHomeRoot : MonoBehaviour
 			SubSeq = 1;
 			break;
 		case 1:
+			if (bHomeInit)
+			{
+				SubSeq = 3;
+			}
 			break;
 		case 2:
 		InitHome();
