@@ -256,16 +256,19 @@ public class MenuInviteCodeInputRoot : MonoBehaviour {
 			break;
 		case 1:
 			if ( SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() ) { break; }
-			// On an error, SubSeq stays at 1 and nothing is built. The list is built only when
-			// both results are OK.
+			// On an error, the network error popup is shown and nothing is built. The list is
+			// built only when both results are OK.
 			if ( ( SingletonMonoBehaviour<ServerClient>.Instance.IsError() )) {
 				//エラー処理
+				callErrorPopup( (int)ERROR_ID.NETWORK_ERROR, (int)SEQ.SELECT, 1 );	// ネットワークエラー
 			} else if ( ( SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive )
 					&& ( SCAPI_InviteMasterList.Data.RESULT == (int) ServerDataDefine.RESULT.RESULT_OK )
 					&& ( SCAPI_InviteCountList.Data.RESULT == (int) ServerDataDefine.RESULT.RESULT_OK )
 			) {
 				setInviteInfo();
 				ChangeScreen( "select" );
+			} else if ( SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive ) {
+				callErrorPopup( (int)ERROR_ID.NETWORK_ERROR, (int)SEQ.SELECT, 1 );	// ネットワークエラー
 			}
 			break;
 		}
