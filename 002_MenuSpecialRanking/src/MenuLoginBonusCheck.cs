@@ -125,6 +125,10 @@ public class MenuLoginBonusCheck
 						Seq = MenuLoginBonusCheck.Sequence.COMPLETE;
 					}
 				}
+				else
+				{
+					Seq = MenuLoginBonusCheck.Sequence.COMPLETE;
+				}
 			}
 			break;
 			
