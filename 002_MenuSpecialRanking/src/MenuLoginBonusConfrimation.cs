@@ -37,7 +37,7 @@ public class MenuLoginBonusConfrimation : MonoBehaviour
 		int max_frame_image = FRAME_MAX - 1;
 		// Example: a consecutive count of 5 gives frame 6 and slot 5; a count of 18 wraps to frame
 		// 1 and slot 0.
-		int frame_number = Mathf.Min(SCAPI_Login.Data.LOGIN_COUNT.cons - 1, max_frame_image) % max_frame_image + 1;
+		int frame_number = (SCAPI_Login.Data.LOGIN_COUNT.cons - 1) % max_frame_image + 1;
 		frame_number = (frame_number == max_frame_image) ? 1 : frame_number + 1;
 		// frame_number is 1-based for the animator; spin_number is the matching 0-based day slot.
 		int spin_number = frame_number - 1;
