@@ -3260,14 +3260,14 @@ public class MenuPowerUpRoot : MonoBehaviour
 		{
 			if(!isParamMode)
 			{
-				if(index > 0)
+				if(index >= 0)
 				{
 					list.Add(diversID[index]);
 				}
 			}
 			else
 			{
-				if(index > 0)
+				if(index >= 0)
 				{
 					list.Add(diversParam[index]);
 				}
