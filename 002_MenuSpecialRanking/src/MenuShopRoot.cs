@@ -144,7 +144,8 @@ public class MenuShopRoot : MonoBehaviour {
 	private void WaitServerCheck(){
 		if(ServerClient.Instance.IsBusy() == false){
 			if(ServerClient.Instance.IsError()){
-				ChangeScreen("error");
+				ErrorID = (int)ERROR_ID.NETWORK_ERROR;
+				ChangeScreen("shop_select");
 			}else{
 				// A pending request to open the currency shop wins over the normal list. The flag
 				// is cleared so it fires only once.
@@ -189,6 +190,9 @@ public class MenuShopRoot : MonoBehaviour {
 		setBaseItemList(parent.GetComponent<UITable>(), 2);
 		updateDcPointDisp();
 		SubSeq++;
+		if(ErrorID == (int)ERROR_ID.NETWORK_ERROR){
+			ChangeScreen("error");
+		}
 	}
 
 	private void releaseShopItemList(){
@@ -854,6 +858,7 @@ public class MenuShopRoot : MonoBehaviour {
 			Menu.Instance.MenuTabLock = false;
 			GameObject.Destroy(popupObject);
 			popupObject = null;
+			ErrorID = (int)ERROR_ID.NONE;
 			
 			if(bOk){
 				actionButton1();
