@@ -151,7 +151,10 @@ namespace MenuSpecialRanking
                 }
                 // The cache entry is popped before ReturnProcess so that it inspects the entry
                 // below this screen's own data.
-                PopChache();
+                if (cachedData != null && cachedData.Count > 0)
+                {
+                    PopChache();
+                }
                 Dictionary<string, object> dic = new Dictionary<string, object>()
                 {{"CahcedDataStack", cachedData}};
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 2);
