@@ -54,6 +54,7 @@ namespace MenuSpecialRanking
 			// Users outside any group arrive with the NORMAL type and only ever see the overall
 			// list.
 			m_isOverall = (group_flag == (int)SCAPI_SpecialRankingStageBase.RANKING_TYPE.NORMAL);
+			m_toggle.booleanValue = m_isOverall;
 
 			this.SetNowRanking();
 			this.SetEvents();
