@@ -2470,6 +2470,8 @@ public class MenuSpecialRoot : MonoBehaviour
                             res = SCAPI_ShopDiverWaku.Data.RESULT;
                             break;
                         case (int)SCENEQUENCE.SC_REQ_AP_HEAL_ITEM:
+                            res = SCAPI_ApUpdate.Data.RESULT;
+                            break;
                         case (int)SCENEQUENCE.SC_REQ_KEY_ITEM:
                             res = SCAPI_ShopItem.Data.RESULT;
                             break;
@@ -3060,7 +3062,7 @@ public class MenuSpecialRoot : MonoBehaviour
         }
         else if (tag == SceneTag.SUBSTORY_BACK_TO_LEVEL)
         {
-            SetSeqence(SCENEQUENCE.SUBSTORY_LEVEL_SELECT, 1);
+            SetSeqence(SCENEQUENCE.SUBSTORY_LEVEL_TOP, 1);
         }
         else if (tag == SceneTag.SUBSTORY_RECOLLECTION)
         {
