@@ -215,8 +215,8 @@ public class MenuSpecialTop : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only runs while m_isRecommend is set, which guarantees WEEK_STAGE_INFO exists, although its
-	/// id may be zero when a recommended banner exists.
+	/// Only runs while m_isRecommend is set; when a recommended banner exists, WEEK_STAGE_INFO may
+	/// be missing or its id may be zero.
 	/// </summary>
 	private void SetWeekQuestEffect()
 	{
@@ -225,6 +225,7 @@ public class MenuSpecialTop : MonoBehaviour
 		SpecialQuestEffect effect = m_questEffects[QuestType.WEEK];
 
 		SCAPI_EventStageEntrance._WEEK_STAGE_INFO weekeStage = SCAPI_EventStageEntrance.Data.WEEK_STAGE_INFO;
+		if(weekeStage == null) { return; }
 
 		// グリッド演出・矢印
 		if(weekeStage.event_ap.event_on)
@@ -435,7 +436,7 @@ public class MenuSpecialTop : MonoBehaviour
 	/// </summary>
 	public void QuestToTerm()
 	{
-		if(SingletonMonoBehaviour<ServerClient>.Instance.IsBusy()) { return; }
+		if(SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() || m_special == null) { return; }
 
 		// The flag selects the term list (true) or the key-locked list (false), as in Start.
 		SCAPI_EventStageEntrance.UpdateEventTermStageList(true);
@@ -452,7 +453,7 @@ public class MenuSpecialTop : MonoBehaviour
 
 	public void QuestToKey()
 	{
-		if(SingletonMonoBehaviour<ServerClient>.Instance.IsBusy()) { return; }
+		if(SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() || m_special == null) { return; }
 
 		SCAPI_EventStageEntrance.UpdateEventTermStageList(false);
 		m_special.KeyLockCallback();
