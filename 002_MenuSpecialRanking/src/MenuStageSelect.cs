@@ -1356,7 +1356,7 @@ public class MenuStageSelect : MonoBehaviour
 
 		case 9:
 			// Advances only on success; on any other result the window stays here.
-			if(SCAPI_ApUpdate.Data.RESULT == SCAPI.ERROR_OK )
+			if(!SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() && SCAPI_ApUpdate.Data.RESULT == SCAPI.ERROR_OK )
 			{
 				SubSeq = 3;
 			}
