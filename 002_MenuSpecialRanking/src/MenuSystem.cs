@@ -187,13 +187,14 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 				data.apTime = 0;
 			}
 
-			// At most one point is gained per frame, and the baseline resets to now, so elapsed
-			// time beyond one interval is not carried over.
-			if (data.apTime >= data.ap_recovery_interval)
+			// Every whole interval elapsed gains one point, up to max, and the remainder is
+			// carried over by advancing the baseline one interval per point.
+			while (data.ap < data.apMax && data.apTime >= data.ap_recovery_interval)
 			{
 				// 個人ポイント回復処理
 				data.ap++;
-				data.ap_recovery_at = data.playTimeNow;
+				data.ap_recovery_at += data.ap_recovery_interval;
+				data.apTime -= data.ap_recovery_interval;
 			}
 		}
 		else
@@ -434,12 +435,12 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 	}
 
 	/// <summary>
-	/// b is the HIDE_ATB flag, and the switch shows its inverse. A press shorter than 0.2 s counts
+	/// b is the state the switch shows, the inverse of the HIDE_ATB flag. A press shorter than 0.2 s counts
 	/// as a flick; a longer one is judged by where the knob was left.
 	/// </summary>
 	public void Check( int dir, float time, GameObject obj )
 	{
-		bool b = SaveData.TestFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
+		bool b = !SaveData.TestFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
 
 		if( dir == 0 )
 		{	// タップ
@@ -468,9 +469,9 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 			}
 		}
 
-		SwitchOptionButton( !b, obj );
-		if( b )		SaveData.SetFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
-		else		SaveData.ClearFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
+		SwitchOptionButton( b, obj );
+		if( b )		SaveData.ClearFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
+		else		SaveData.SetFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
 		
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
@@ -495,7 +496,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 			UISprite uISprite = optionObj.transform.Find("switch/switch_move").GetComponent<UISprite>();
 			if( uISprite != null )
 			{
-				bool b = SaveData.TestFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
+				bool b = !SaveData.TestFlag( SaveData.SYSTEM_FLAG.HIDE_ATB );
 
 				float org = ( b ) ? c_halfDist : -52.0f;
 				float pos = org + flickObj.GetDir();
