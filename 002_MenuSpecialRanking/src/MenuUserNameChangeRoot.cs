@@ -161,9 +161,8 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 		
 		case 1 :
 			if( !SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() ) {
-				// Any other result code opens no popup, leaving SEND at SubSeq 1 with no further
-				// step.
-				switch( SCAPI_UserName.Data.RESULT ) {
+				// A failed request or any other result code is treated as a network error and rolls the name back.
+				switch( SingletonMonoBehaviour<ServerClient>.Instance.IsError()? 0: SCAPI_UserName.Data.RESULT ) {
 				case 1 :	//変更完了
 					callErrorPopup( (int)ERROR_ID.NAME_COMPLETED, (int)SEQ.SELECT, 1 );
 					// A success popup is shown, and the new name becomes the baseline, so
@@ -174,6 +173,11 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 				case (int)ServerClient.RESULT_CODE.INVALID_PARAM://ParamError //ADD FROM:20130110 アプリ側に直提供があった為、切替
 				case (int)ServerClient.RESULT_CODE.EXISTING_USER_NAME :	//名前が存在している
 					callErrorPopup( (int)ERROR_ID.NAME_TABOO, (int)SEQ.SELECT, 1 );
+					SaveData.Data.UserName = string.Copy( oldUserName );
+					break;
+				
+				default :
+					callErrorPopup( (int)ERROR_ID.NETWORK_ERROR, (int)SEQ.SELECT, 1 );
 					SaveData.Data.UserName = string.Copy( oldUserName );
 					break;
 				}
