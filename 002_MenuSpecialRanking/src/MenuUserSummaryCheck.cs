@@ -61,6 +61,9 @@ public class MenuUserSummaryCheck
 						setSummaryInfo();
 						Seq = Sequence.COMPLETE;
 					}
+					else {
+						Seq = Sequence.COMPLETE;
+					}
 				}
 				break;
 			case Sequence.COMPLETE :
