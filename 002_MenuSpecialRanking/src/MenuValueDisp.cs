@@ -72,6 +72,7 @@ public class MenuValueDisp {
 		}
 
 		update(value,value_max,value_max_over);
+		set_max_potion();
 	}
 
 	static void update(int value , int value_max , int value_max_over) {
