@@ -102,8 +102,11 @@ public class PopupInGame2Btn : MonoBehaviour {
 				tween.PlayReverse();
 			}
 		}
-		else if (onClose != null) {
-			onClose.Invoke();
+		else {
+			if (onClose != null) {
+				onClose.Invoke();
+			}
+			Destroy(this.gameObject);
 		}
 	}
 
