@@ -26,7 +26,7 @@ public class PopupParts : MonoBehaviour {
     /// </summary>
     public void SetButtonCallback(int Idx, Action Callback = null) {
         if (m_UiButton != null && Idx < m_UiButton.Length) {
-            EventDelegate.Set(m_UiButton[Idx].onClick, new EventDelegate.Callback(Callback));
+            EventDelegate.Set(m_UiButton[Idx].onClick, new EventDelegate.Callback(Callback ?? (() => { })));
         }
     }       
 }
