@@ -35,8 +35,7 @@ public class RandomSkill : GoddessSkill {
 		var options = StringParser.Parse( skillData.option );
 		var list = options["id"].Split(',' );
 		var rates_str = options["rate"].Split(',' );
-		// Rates are matched to skillList by position, so an id missing from the table shifts later
-		// entries and the index can land past the list.
+		// Rates are matched to ids by position; each skillList entry keeps its id position in index.
 		rates = System.Array.ConvertAll( rates_str , s => int.Parse( s ) );
 
 		foreach( var si in list.Select( ( v , i ) => new { v = v , i = i } ) ) {
@@ -63,12 +62,12 @@ public class RandomSkill : GoddessSkill {
 	private GoddessSkillSet SelectSkill() {
 		// Weighted pick: rates 3,1 give a roll of 0–3; values 0–2 select index 0 and 3 selects
 		// index 1.
-		int lottery = Random.Range( 0, rates.Sum() );
+		int lottery = Random.Range( 0, skillList.Sum( s => rates[ s.index ] ) );
 		int skillIndex = 0;
 
 		int rateSum = 0;
-		for ( int i = 0; i < rates.Length; i++ ) {
-			rateSum += rates[ i ];
+		for ( int i = 0; i < skillList.Count; i++ ) {
+			rateSum += rates[ skillList[ i ].index ];
 			if ( rateSum > lottery ) {
 				skillIndex = i;
 				break;
@@ -76,6 +75,11 @@ public class RandomSkill : GoddessSkill {
 		}
 
 		var newSkill = skillList[ skillIndex ];
+		SetupSkill( newSkill );
+		return newSkill;
+	}
+
+	private void SetupSkill( GoddessSkillSet newSkill ) {
 
 		// Override skill data
 		skillData.rate = newSkill.data.rate;
@@ -94,8 +98,6 @@ public class RandomSkill : GoddessSkill {
 
 		// Each pick lasts the field's goddess turn count.
 		newSkill.reminingTurn = SingletonMonoBehaviour< GameSystem >.Instance.field.GetGoddessTurn();
-
-		return newSkill;
 	}
 
 	public override bool IsSkillDiverStatus() {
@@ -146,12 +148,14 @@ public class RandomSkill : GoddessSkill {
 	}
 
 	public override void Restore( PlayData._GODDESS_INFO info ) {
-		// Indices refer to skillList order, so restoring needs the same option string that was
-		// used when saving.
-		currentSkill = skillList[ info.skillIndex[0] ];
+		// Indices are id positions in the option string, so restoring needs the same option string
+		// that was used when saving.
+		currentSkill = skillList.First( s => s.index == info.skillIndex[0] );
+		SetupSkill( currentSkill );
 		currentSkill.skill.Restore( info );
 		if( info.skillIndex[1] != -1 ) {
-			nextSkill = skillList[ info.skillIndex[1] ];
+			nextSkill = skillList.First( s => s.index == info.skillIndex[1] );
+			SetupSkill( nextSkill );
 		}
 	}
 }
