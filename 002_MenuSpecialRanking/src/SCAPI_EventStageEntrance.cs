@@ -110,6 +110,10 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 		}
 
 		List<int> list = isUnlocked ? Data.SP_STAGE_NORMAL_LIST : Data.SP_STAGE_KEYLOCKED_LIST;
+		if (list == null)
+		{
+			return false;
+		}
 
 		foreach (int stageId in list)
 		{
@@ -124,18 +128,22 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 
 	public static bool IsUpdateEventWeekStage()
 	{
-		if (Data == null || Data.RESULT == -1)
+		if (Data == null || Data.RESULT == -1 || Data.WEEK_STAGE_INFO == null)
 		{
 			return false;
 		}
 
-		// WEEK_STAGE_INFO must be present here, because its id is read without a null check.
 		return !SaveData.Data.specialStageList.Contains(Data.WEEK_STAGE_INFO.id);
 	}
 
 	public static bool IsUpdateEventSubstoryStage()
 	{
 		if (Data == null || Data.RESULT == -1)
+		{
+			return false;
+		}
+
+		if (Data.SUBSTORY_STAGE_LIST == null)
 		{
 			return false;
 		}
@@ -162,6 +170,10 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 		}
 
 		List<int> list = isUnlocked? Data.SP_STAGE_NORMAL_LIST : Data.SP_STAGE_KEYLOCKED_LIST;
+		if (list == null)
+		{
+			return;
+		}
 
 		foreach (int stageId in list)
 		{
@@ -176,7 +188,7 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 
 	public static void UpdateEventWeekStageList()
 	{
-		if (Data == null || Data.RESULT == -1)
+		if (Data == null || Data.RESULT == -1 || Data.WEEK_STAGE_INFO == null)
 		{
 			return;
 		}
@@ -194,6 +206,11 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 			return;
 		}
 		
+		if (Data.SUBSTORY_STAGE_LIST == null)
+		{
+			return;
+		}
+
 		foreach (int stageId in Data.SUBSTORY_STAGE_LIST)
 		{
 			if (!SaveData.Data.specialStageList.Contains(stageId))
