@@ -112,11 +112,12 @@ public class SCAPI_EventStageLevelListWeek : SCAPI_Base {
     }
 
     public override bool Done(string res) {
-        // Token renewal is not applied for this request even though ACCESS_TOKEN_REGEN is decoded.
+        // Token renewal is applied from the decoded ACCESS_TOKEN_REGEN.
         Data = JsonMapper.ToObject<EventStageLevelListWeekResult>(res);
 
 
         //戻り値処理
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
 
