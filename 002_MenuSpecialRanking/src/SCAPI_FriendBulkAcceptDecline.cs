@@ -67,6 +67,7 @@ public class SCAPI_FriendBulkAcceptDecline : SCAPI_Base {
 	///	"RESULT_DETAIL":{"accept_ok":[{"user_id":"510","friend_list_id":"1327"}],
 	///					"accept_ng":[],"decline_ok":[],"decline_ng":[]}
 	public override bool Done( string res ){
+		LitJson.JsonMapper.RegisterImporter<string, int>( s => int.Parse( s ) );
 		Data = LitJson.JsonMapper.ToObject<FriendList>(res);
 		UpdateTime( Data.CURRENT_TIME );
 		UpdateToken( Data.ACCESS_TOKEN_REGEN );
