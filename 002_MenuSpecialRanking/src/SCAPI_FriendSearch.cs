@@ -161,7 +161,7 @@ public class SCAPI_FriendSearch : SCAPI_Base {
 
 					t.LifePromote = f.diver_life_promote;
 					t.AttackPromote = f.diver_attack_promote;
-					t.LifePromote = f.diver_life_promote;
+					t.HealPromote = f.diver_heal_promote;
 					t.OverlapCount = f.diver_overlap_reinforce_count;
 
 					t.GradeLevel = f.grade_level;
