@@ -19,6 +19,10 @@ public class SCAPI_GameData : SCAPI_Base {
 	string getBlockTag(string text,string identifier){
 		string baseText = "{\"RESULT\":1,\"GAME_DATA\":{";
 		int bf = text.IndexOf(identifier);
+		// An absent or empty section is wrapped as an empty array.
+		if(bf < 0 || string.CompareOrdinal(text, bf+identifier.Length, ":[]", 0, 3) == 0){
+			return baseText+identifier+":[]}}";
+		}
 		int startTag = text.IndexOf(":[{",bf);
 		// The search stops at the first "}]" after the identifier, so an array containing nested
 		// arrays of objects would be cut short.
