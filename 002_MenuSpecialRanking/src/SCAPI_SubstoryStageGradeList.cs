@@ -34,9 +34,10 @@ public class SCAPI_SubstoryStageGradeList : SCAPI_Base
     public override bool Done(string res)
     {
         // Replaces the whole object. Anyone holding the old Data keeps the old values. Only the
-        // time and result code are forwarded; ACCESS_TOKEN_REGEN stays in Data.
+        // token, time and result code are forwarded.
         Data = JsonMapper.ToObject<SubstoryStageGradeListResult>(res);
 
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
 
