@@ -42,8 +42,7 @@ public class SCAPI_VersionCheck : SCAPI_Base
       string targetURL = Gallerex.GALLANO.Version.GetMarketURL();
       UpdateURL = targetURL;
 
-			// Any display type not listed leaves RESULT at whatever value the previous check
-			// stored.
+			// Any display type not listed is treated as OK.
 			switch (param)
 			{
 				case Gallerex.GALLANO.VersionUpdateDisplayTypeSet.UPDATE_DISPLAY_TYPE_UPDATE:
@@ -54,6 +53,9 @@ public class SCAPI_VersionCheck : SCAPI_Base
 					break;
 				case Gallerex.GALLANO.VersionUpdateDisplayTypeSet.UPDATE_DISPLAY_TYPE_SHUTDOWN:
 					RESULT = (int)VersionResult.SHOW_MAINTENANCE;
+					break;
+				default:
+					RESULT = (int)VersionResult.OK;
 					break;
 			}
 
