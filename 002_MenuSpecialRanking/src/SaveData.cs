@@ -747,7 +747,7 @@ public class SaveData
         data.ExChangePoint      = 0;
         data.systemFlag         = (int)SYSTEM_FLAG.NONE;
 
-        if (!IsInitVolume())
+        if (IsInitVolume())
             AddVolume();
 
         data.apMax = data.ap = initdata.playerData.ap;
