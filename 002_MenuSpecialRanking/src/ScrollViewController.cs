@@ -56,7 +56,7 @@ public class ScrollViewController : MonoBehaviour
 			do {
 				// Only creates an item when the list is short, so a null from the callback leaves
 				// objects.Count behind listIndex.
-				if (objects.Count <= listIndex) {
+				if (objects.Count <= listIndex && listIndex < listMax) {
 					if (callBackCreate != null) {
 						GameObject obj = callBackCreate(parentObject, listIndex);
 						if (obj != null) {
@@ -140,8 +140,8 @@ public class ScrollViewController : MonoBehaviour
 	
 	//リストの生成が終わったか？
 	public bool IsMakeListComplete() {
-		// Equality only; stays false if listMax was 0 or below.
-		if (listIndex == listMax) {
+		// True once listIndex has reached or passed listMax.
+		if (listIndex >= listMax) {
 			return true;
 		}
 		return false;
