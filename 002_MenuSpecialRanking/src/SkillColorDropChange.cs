@@ -103,6 +103,7 @@ public class SkillColorDropChange : Skill
         }
 
         ColorDropChange();
+        this.b_Active = false;
 
         return Skill.RESULT.DIRECT;
     }
