@@ -108,13 +108,13 @@ public class SkillExplosivePower : Skill
 			// Percent is capped at 99 of max, then clamped below current health; max 1000, hp 300,
 			// iDamage 50 gives 500, clamped to 299.
 			dmg = ( iDamage > 99 ) ? (int)(max * 0.99 ) : (int)(max * ( iDamage * 0.01 ));
-			if( dmg > hp ){
+			if( dmg >= hp ){
 				dmg = hp-1;
 			}
 		}
 		else if( type.Contains("fixed") ){
-			// Fixed damage above hp+1 becomes hp-1; exactly hp or hp+1 passes through unclamped.
-			dmg = ( iDamage > (hp+1) ) ? hp-1 : iDamage;
+			// Fixed damage at or above hp becomes hp-1.
+			dmg = ( iDamage >= hp ) ? hp-1 : iDamage;
 		}
 		else{
 			// Any other type takes health down to 1.
