@@ -315,6 +315,14 @@ public class SkillPanelObject : MonoBehaviour {
 			}
 
 			bRefreshEx = true;
+
+			if(closeButton != null) {
+				closeButton.gameObject.SetActive(true);
+			}
+			obj = gameObject.transform.Find("ds_confimation/skill/skill_bg/zc_skill_frame/btn_base").gameObject;
+			if(obj != null) {
+				obj.SetActive(true);
+			}
 		}
 
 		if(bRefreshEx) {
