@@ -20,6 +20,9 @@ public class UIPageIndicator : UITable
 		}
 	}
 
+	bool repositionHandlerAdded;
+	Vector3? basePosition;
+
 	[SerializeField]
 	int maxpage;
 	public int maxPage
@@ -79,29 +82,36 @@ public class UIPageIndicator : UITable
 			toggle.AddToggleList( compositeToggle );
 		}
 
-		var list = GetChildList();
-
-		Bounds b = NGUIMath.CalculateRelativeWidgetBounds( list[ 0 ] );
-
 		// Writes the current page again now that the group has more entries, so the new indicators
 		// show the right state.
 		toggle.indexValue = currentPage;
 
 		repositionNow = true;
 
-		// Each reset adds another handler to onReposition, and every handler shifts the table left
-		// by half its width.
+		// A single handler is added to onReposition, and it shifts the table left
+		// by half its width from its original position.
+		if( repositionHandlerAdded )
+		{
+			return;
+		}
+		repositionHandlerAdded = true;
 		onReposition += () =>
 		{
-			if( list.Count == 0 )
+			var children = GetChildList();
+			if( children.Count == 0 )
 			{
 				return;
 			}
-			Vector3 v = ( list.Last().localPosition - list.First().localPosition );
+			Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds( children[ 0 ] );
+			Vector3 v = ( children.Last().localPosition - children.First().localPosition );
 			v /= 2;
-			v.x += padding.x + b.extents.x;
+			v.x += padding.x + bounds.extents.x;
 
-			transform.localPosition -= v;
+			if( !basePosition.HasValue )
+			{
+				basePosition = transform.localPosition;
+			}
+			transform.localPosition = basePosition.Value - v;
 		};
 	}
 }
