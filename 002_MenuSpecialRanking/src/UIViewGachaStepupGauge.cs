@@ -98,12 +98,12 @@ public class UIViewGachaStepupGauge : MonoBehaviour {
 		
 		if (!isOnScreen && isInParent) {
 			isOnScreen = true;
-			listTween.ForEach(x => { if (x) { x.ResetToBeginning(); } x.enabled = true; });
+			listTween.ForEach(x => { if (x) { x.ResetToBeginning(); x.enabled = true; } });
 			twValue.ResetToBeginning();
 			twValue.PlayForward();
 		} else if (isOnScreen && isOutParent) {
 			isOnScreen = false;
-			listTween.ForEach(x => { if (x) { x.ResetToBeginning(); } x.enabled = false; });
+			listTween.ForEach(x => { if (x) { x.ResetToBeginning(); x.enabled = false; } });
 			twValue.ResetToBeginning();
 		}
 	}
