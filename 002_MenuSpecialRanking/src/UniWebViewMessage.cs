@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public struct UniWebViewMessage {
-    public UniWebViewMessage(string rawMessage) {
+    public UniWebViewMessage(string rawMessage) : this() {
         this.rawMessage = rawMessage;
         string[] splittedMessage = rawMessage.Split(new string[] { "://" }, System.StringSplitOptions.None);
         // Without "://" only the error below runs, so scheme, path and args stay null.
