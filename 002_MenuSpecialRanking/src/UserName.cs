@@ -61,6 +61,7 @@ public class UserName : MonoBehaviour {
 				// callback.
 				case 1:
 					// 入力の完了を呼んであげる
+					Seq = SEQ.INPUT;
 					MenuUtil.SetBool( gameObject, null, "switch", false );
 
 					EventObject evobj = GetComponent<EventObject>();
