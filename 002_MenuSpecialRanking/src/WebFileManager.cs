@@ -191,7 +191,10 @@ public class WebFileManager : SingletonMonoBehaviour<WebFileManager>
 				// When replaceTag is set it is a child path under replaceObject; the UITexture is
 				// looked up on that child.
 				if(currentFile.replaceTag != null){
-					tex = currentFile.replaceObject.transform.Find(currentFile.replaceTag).GetComponent<UITexture>();
+					Transform child = currentFile.replaceObject.transform.Find(currentFile.replaceTag);
+					if(child != null){
+						tex = child.GetComponent<UITexture>();
+					}
 				}else{
 					tex = currentFile.replaceObject.GetComponent<UITexture>();
 				}
