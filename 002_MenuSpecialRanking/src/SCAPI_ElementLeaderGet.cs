@@ -42,6 +42,7 @@ public class SCAPI_ElementLeaderGet : SCAPI_Base {
         Data = JsonMapper.ToObject<ElementLeader>(res);
 
         //戻り値処理
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
 

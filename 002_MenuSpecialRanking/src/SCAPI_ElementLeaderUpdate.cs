@@ -28,10 +28,11 @@ public class SCAPI_ElementLeaderUpdate : SCAPI_Base
 		Data = LitJson.JsonMapper.ToObject<Result>(res);
 		
 		//通信時間の更新
+		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		UpdateTime(Data.CURRENT_TIME);
 		ResultCode(Data.RESULT);
 		
-		// Only RESULT 1 counts as success; the regenerated token is parsed here but not applied.
+		// Only RESULT 1 counts as success.
 		if (Data.RESULT == 1)
 		{
 			return true;

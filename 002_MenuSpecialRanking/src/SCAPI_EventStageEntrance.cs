@@ -84,6 +84,7 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
 	{
 		Data = JsonMapper.ToObject<EventStageEntranceResult>( res );
 		
+		UpdateToken( Data.ACCESS_TOKEN_REGEN );
 		UpdateTime( Data.CURRENT_TIME );
 		
 		ResultCode( Data.RESULT );

@@ -33,9 +33,10 @@ public class SCAPI_TermEventStageMaster : SCAPI_Base
     /// <param name='res'>結果文字列</param>
     public override bool Done(string res)
     {
-        // Only the time and result code are forwarded; ACCESS_TOKEN_REGEN stays in Data.
+        // The token, time and result code are forwarded.
         Data = JsonMapper.ToObject<TermEventStageMasterListResult>(res);
         
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
 
