@@ -150,7 +150,7 @@ public class SCAPI_FriendList : SCAPI_Base {
                     t.TotalStars = f.total_stars;
 					t.LifePromote = f.diver_life_promote;
 					t.AttackPromote = f.diver_attack_promote;
-					t.LifePromote = f.diver_life_promote;
+					t.HealPromote = f.diver_heal_promote;
 					t.OverlapCount = f.diver_overlap_reinforce_count;
 
 					t.GradeLevel = f.grade_level;
@@ -195,7 +195,7 @@ public class SCAPI_FriendList : SCAPI_Base {
             t.TotalStars = f.total_stars;
 			t.LifePromote = f.diver_life_promote;
 			t.AttackPromote = f.diver_attack_promote;
-			t.LifePromote = f.diver_life_promote;
+			t.HealPromote = f.diver_heal_promote;
 			t.OverlapCount = f.diver_overlap_reinforce_count;
 
 			t.GradeLevel = f.grade_level;

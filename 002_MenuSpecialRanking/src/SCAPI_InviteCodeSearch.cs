@@ -105,7 +105,7 @@ public class SCAPI_InviteCodeSearch : SCAPI_Base {
 
                 t.LifePromote = Data.SEARCH_USER_DATA.diver_life_promote;
                 t.AttackPromote = Data.SEARCH_USER_DATA.diver_attack_promote;
-                t.LifePromote = Data.SEARCH_USER_DATA.diver_life_promote;
+                t.HealPromote = Data.SEARCH_USER_DATA.diver_heal_promote;
                 t.OverlapCount = Data.SEARCH_USER_DATA.diver_overlap_reinforce_count;
 
                 t.GradeLevel = Data.SEARCH_USER_DATA.grade_level;
