@@ -665,7 +665,11 @@ public class AssetFileManager : SingletonMonoBehaviour<AssetFileManager>
 					UITexture tex = null;
 					if (currentFile.replaceTag != null)
 					{
-						tex = currentFile.replaceObject.transform.Find(currentFile.replaceTag).GetComponent<UITexture>();
+						Transform child = currentFile.replaceObject.transform.Find(currentFile.replaceTag);
+						if (child != null)
+						{
+							tex = child.GetComponent<UITexture>();
+						}
 					}
 					else
 					{
