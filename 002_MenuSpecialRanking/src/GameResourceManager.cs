@@ -55,7 +55,11 @@ public class GameResourceManager : UnitySingleton<GameResourceManager>
         // is then deleted recursively. Otherwise the external one is deleted.
         if (DlDataDir.FullName != cacheDir.FullName && DlDataDir.Exists)
         {
-            if (cacheDir.GetFiles().Length < DlDataDir.GetFiles().Length || cacheDir.LastWriteTime < DlDataDir.LastWriteTime)
+            if (!cacheDir.Exists)
+            {
+                storagePath = DlDataDir.FullName;
+            }
+            else if (cacheDir.GetFiles().Length < DlDataDir.GetFiles().Length || cacheDir.LastWriteTime < DlDataDir.LastWriteTime)
             {
                 storagePath = DlDataDir.FullName;
 
