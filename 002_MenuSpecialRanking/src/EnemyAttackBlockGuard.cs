@@ -241,7 +241,9 @@ public class EnemyAttackBlockGuard : EnemyAttack {
 		Vector3 centerPos = SingletonMonoBehaviour<GameFieldParam>.Instance.getGridScreenToWorldPoint(x, y);
 		GameObject breakEffect = SingletonMonoBehaviour<GameFieldEffectManager>.Instance.CreateEffect(
 			GameFieldEffectManager.EFFECT_ID.ENEMY_GUARD_BREAK, centerPos, ELEMENT.WHITE);
-		breakEffect.transform.position = effect.transform.position;
+		if (effect != null) {
+			breakEffect.transform.position = effect.transform.position;
+		}
 
 		// SE
 		if (guardBlockCount[index] <= 0) {

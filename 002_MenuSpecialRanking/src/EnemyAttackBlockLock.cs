@@ -279,7 +279,9 @@ public class EnemyAttackBlockLock : EnemyAttack {
 		effect.transform.localScale = Vector3.one;
 		// This runs before RemoveEffect in release_complete, because the lock effect must still
 		// exist to supply the position.
-		effect.transform.position = lock_effect.transform.position;
+		if (lock_effect != null) {
+			effect.transform.position = lock_effect.transform.position;
+		}
 
 		// SE
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("EneLockBreak", 0);
