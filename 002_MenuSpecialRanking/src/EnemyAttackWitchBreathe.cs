@@ -436,6 +436,7 @@ public class EnemyAttackWitchBreathe : EnemyAttack, ITurnQuick
         // A zero-turn pass counts nothing down; it only refreshes labels and runs showEffect on
         // each tracked block.
         UpdateField(count, 0, showEffect);
+        isChangeField = true;
         int num = 0;
         // One countdown step every 45 units, e.g. turn 3 schedules steps at 45, 90 and 135.
         for (num = 0; num < turn; num++)
