@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using LitJson;
 
 //サーバーらないマスタデータ区分け
@@ -144,7 +145,7 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
         string[] strValues = text.Split(',');
         for (int i = 0; i < strValues.Length; i++)
         {
-            floatArray.Add(float.Parse(strValues[i]));
+            floatArray.Add(float.Parse(strValues[i], CultureInfo.InvariantCulture));
         }
     }
     void addDB_Array(ref Dictionary<string, Data> db, XmlDocument xmlDoc, string tag)
@@ -181,7 +182,7 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
         foreach (XmlNode node in nodes)
         {
             Data data = new Data();
-            data.value = float.Parse(node.InnerText);
+            data.value = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             db.Add(tag, data);
             // Only the first matching element is read.
             break;

@@ -115,7 +115,7 @@ public class StringParser
 	{
 		float result = 0.0f;
 		// Unparseable or null input yields 0, the same as a real zero.
-		float.TryParse(str, out result);
+		float.TryParse(str, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out result);
 		
 		return result;
 	}
