@@ -2417,7 +2417,7 @@ public class MenuStageSelect : MonoBehaviour
 					result = SCAPI_ShopDiverWaku.Data.RESULT;
 					break;
 				case (int)MAP_SEQ.SC_REQ_AP_HEAL_ITEM:
-					result = SCAPI_ShopItem.Data.RESULT;
+					result = SCAPI_ApUpdate.Data.RESULT;
 					break;
 				}
 				// Success shows the matching completion popup; any other result shows the
