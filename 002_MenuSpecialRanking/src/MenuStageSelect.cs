@@ -2255,7 +2255,9 @@ public class MenuStageSelect : MonoBehaviour
 
 		case 6:
 			if(!SingletonMonoBehaviour<ServerClient>.Instance.IsBusy()) {
-				if(SingletonMonoBehaviour<ServerClient>.Instance.IsError()) {
+				if(SingletonMonoBehaviour<ServerClient>.Instance.IsError() && SingletonMonoBehaviour<ServerClient>.Instance.ErrorCode != (int)SCAPI_Base.RESULT_CODE.API_ERROR_FRIEND_APPLICATION_CUEUE_FULL) {
+					setPopup((int)POPUP_ID.NETWORK_ERROR);
+					break;
 				}
 
 				int result = SCAPI_FriendRequest.Data.RESULT;
