@@ -674,7 +674,7 @@ public class PopUserInfo : MonoBehaviour {
 
 		// A result of 1 means the request was sent. The negative codes are grouped into not found,
 		// already applied, limit reached, and the rest.
-		setPopup(SCAPI_FriendRequest.Data.RESULT);
+		setPopup(ServerClient.Instance.IsError() ? 0 : SCAPI_FriendRequest.Data.RESULT);
 
 		yield return null;
 	}
