@@ -1983,6 +1983,11 @@ public class MenuFriendRoot : MonoBehaviour
             case 5:
                 if (!SingletonMonoBehaviour<ServerClient>.Instance.IsBusy())
                 {
+                    if (SingletonMonoBehaviour<ServerClient>.Instance.IsError() && SingletonMonoBehaviour<ServerClient>.Instance.ErrorCode != (int)SCAPI_Base.RESULT_CODE.API_ERROR_FRIEND_APPLICATION_CUEUE_FULL)
+                    {
+                        callErrorPopup((int)F_ERROR_ID.NETWORK_ERROR, Seq, 8);
+                        break;
+                    }
                     int result = SCAPI_FriendRequest.Data.RESULT;
                     switch (result)
                     {
