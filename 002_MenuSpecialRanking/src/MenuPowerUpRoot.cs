@@ -1423,11 +1423,13 @@ public class MenuPowerUpRoot : MonoBehaviour
 	private void waitServerClientPowerUp()
 	{
 		if (SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive) {
-			// SubSeq advances once the client is idle, whatever IsError reports. With no
-			// connection it advances at once, and the effect uses local estimates.
+			// SubSeq advances once the client is idle without an error; an error opens the
+			// network error popup. With no connection it advances at once, and the effect uses
+			// local estimates.
 			if (SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() == false){
 				if (SingletonMonoBehaviour<ServerClient>.Instance.IsError()){
-					SubSeq++;
+					Menu.Instance.WaitButtonLock(false);
+					callErrorPopup((int)ERROR_ID.NETWORK_ERROR);
 				}
 				else {
 					SubSeq++;
@@ -2384,10 +2386,10 @@ public class MenuPowerUpRoot : MonoBehaviour
 				MenuUtil.LabelText(pop, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_title"), false);
 				string msg0					= string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_txt"));
 				MenuUtil.LabelText(pop, "pos/txt", msg0, false);
-				// Network error returns to material select at SubSeq 1, so its Init does not run
+				// Network error returns to the check screen at SubSeq 1, so its Init does not run
 				// again.
-				actionButton0				= delegate{ Seq = (int)POWERUP_SEQ.MATERIAL_SELECT; SubSeq = 1; };
-				actionButton1				= delegate{ Seq = (int)POWERUP_SEQ.MATERIAL_SELECT; SubSeq = 1; };
+				actionButton0				= delegate{ Seq = isParamMode ? (int)POWERUP_SEQ.BASE_CHECK_PARAM : (int)POWERUP_SEQ.BASE_CHECK; SubSeq = 1; };
+				actionButton1				= delegate{ Seq = isParamMode ? (int)POWERUP_SEQ.BASE_CHECK_PARAM : (int)POWERUP_SEQ.BASE_CHECK; SubSeq = 1; };
 				break;
 			case (int)ERROR_ID.LEVELMAX_POPUP:
 			case (int)ERROR_ID.LEVELMAX_POPUP_DIRECT:
