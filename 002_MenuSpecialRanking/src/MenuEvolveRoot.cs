@@ -1637,7 +1637,7 @@ public class MenuEvolveRoot : MonoBehaviour {
 			return true;
 		}
 
-		return MenuUtil.CheckPartyJoinDiverID( SaveData.Data.partyIndex, partyNo, baseData.evolve_id );
+		return MenuUtil.CheckPartyJoinDiverID( SaveData.Data.partyIndex, partyNo, ( baseData.param_promote_evolve_flag == 1 ) ? baseData.param_promote_evolve_id : baseData.evolve_id );
 	}
 
 	/// <summary>
