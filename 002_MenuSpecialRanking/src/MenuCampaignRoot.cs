@@ -124,8 +124,8 @@ public class MenuCampaignRoot : MonoBehaviour {
 		case 0:
 			InitSCCheck();
 			break;
-		// While RESULT is anything other than 1, or on a connection error, this waits here with no
-		// way out but the back button.
+		// A connection error opens the network error popup. While RESULT is anything other than 1,
+		// this waits here with no way out but the back button.
 		case 1:
 			if ( SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() == false ){
 				if ( SingletonMonoBehaviour<ServerClient>.Instance.IsError() == false
@@ -148,6 +148,8 @@ public class MenuCampaignRoot : MonoBehaviour {
 							ChangeScreen("select");
 						}
 					}
+				} else if ( SingletonMonoBehaviour<ServerClient>.Instance.IsError() == true ) {
+					callErrorPopup((int)ERROR_ID.NETWORK_ERROR, (int)C_SEQ.SELECT, 1);
 				}
 			}
 			break;
