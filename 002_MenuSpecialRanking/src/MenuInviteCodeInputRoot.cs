@@ -643,7 +643,7 @@ public class MenuInviteCodeInputRoot : MonoBehaviour {
 		} else if ( param >= 1 && param < 10000 ) {
 			// Menu buttons act only while SELECT is idle at SubSeq 1. A tap that arrives during
 			// the build or a send is dropped.
-			if ( SubSeq == 1 ) {
+			if ( SubSeq == 1 && Seq != (int)SEQ.SEND ) {
 				if ( param == 1) {
 					ChangeScreen( "back_to_menu" );
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
