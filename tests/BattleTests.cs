@@ -134,4 +134,21 @@ public class BattleTests
 			Assert.Matches("^POST /game/result/[^/]+/880001/0/2$", server.Requests.Last(r => r.Contains("/game/result/")));
 		}
 	}
+
+	// A device with comma decimals reads the system data's dot decimals as written.
+	[Fact]
+	public void SystemDataReadsDotDecimalsOnACommaDecimalDevice()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			EngineLoop.Reset();
+			GameSystemData data = new GameObject("xml").AddComponent<GameSystemData>();
+			data.Load("<data><dmgRateResist>0.5</dmgRateResist><gemRate><red>0.2</red></gemRate></data>");
+			Assert.Equal(0.5f, data.AttackData.dmgRateResist);
+			Assert.Equal(0.2f, data.GemCreateRateData.rate[(int)ELEMENT.RED]);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
 }

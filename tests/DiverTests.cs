@@ -216,6 +216,41 @@ public class DiverTests
 			Assert.True(StandIn.Until(() => Request(server, "POST /game/pointexchange/purchase/") != null && !ServerClient.Instance.IsBusy()));
 			Assert.EndsWith("/1/1/10", Request(server, "POST /game/pointexchange/purchase/"));
 			Assert.Equal(90, SaveData.Data.ExChangePoint);
+			Assert.True(StandIn.Until(() => Label("menu_sub_root/common_popup_1btn(Clone)/pos/txt") == "Exchanged for AP Recovery."));
+		}
+	}
+
+	[Fact]
+	public void AnEvolveTheServerNeverGetsShowsTheNetworkErrorAndNoNewDiver()
+	{
+		using (var server = Open("menu_party_evolve")) {
+			TapRow(List, "faceicon_for_list_v2(Clone)", 5);
+			Settle();
+			server.Dispose();
+			StandIn.Tap("menu_sub_root/evolve_check(Clone)/btn_ok");
+			Assert.True(StandIn.Until(() => Label("menu_sub_root/common_popup_1btn(Clone)/pos/title_txt") == SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_title")));
+			Assert.Null(GameObject.Find("menu_sub_root/evolve_event(Clone)"));
+			Assert.Equal(12500, SaveData.Data.Money);
+		}
+	}
+
+	[Fact]
+	public void APowerUpTheServerNeverGetsShowsTheNetworkErrorAndReturnsToTheCheck()
+	{
+		using (var server = Open("menu_party_powerup")) {
+			TapRow(List, "faceicon_for_list_v2(Clone)", 0);
+			Tap("menu_sub_root/powerup_check(Clone)/material_select/faceicon_tree/faceicon_connect_1");
+			TapRow("menu_sub_root/powerup_material_select(Clone)/scroll_offset/scroll/container", "faceicon_for_list_v2(Clone)", 7);
+			Tap("menu_sub_root/powerup_material_select(Clone)/btn_ok");
+			Tap("menu_sub_root/powerup_check(Clone)/btn_ok");
+			Settle();
+			server.Dispose();
+			StandIn.Tap("menu_sub_root/common_popup_2btn(Clone)/pos/btn_yes");
+			Assert.True(StandIn.Until(() => Label("menu_sub_root/common_popup_1btn(Clone)/pos/title_txt") == SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_title")));
+			Assert.Null(GameObject.Find("menu_sub_root/powerup_event(Clone)"));
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+			Tap("menu_sub_root/powerup_check(Clone)/btn_ok");
+			Assert.True(StandIn.Until(() => GameObject.Find("menu_sub_root/common_popup_2btn(Clone)/pos/btn_yes") != null));
 		}
 	}
 }

@@ -236,6 +236,27 @@ public class FriendMenuTests
 	}
 
 	[Fact]
+	public void ANameChangeThatCannotReachTheServerShowsTheNetworkErrorAndKeepsTheOldName()
+	{
+		using (var server = Home()) {
+			OpenMenu(0, 1);
+			string screen = "menu_sub_root/option_username_change(Clone)";
+			Type(screen + "/pos/input/input_txt", "Hikari");
+			Tap(screen + "/pos/btn_ok");
+			Assert.Equal("Your name was changed.", Text(Popup));
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+
+			Type(screen + "/pos/input/input_txt", "Sora");
+			Assert.True(StandIn.Until(() => !ServerClient.Instance.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu()));
+			EngineLoop.Frames(30);
+			server.Dispose();
+			StandIn.Tap(screen + "/pos/btn_ok");
+			Assert.Equal("Could not connect to the server.", Text(Popup));
+			Assert.Equal("Hikari", SaveData.Data.UserName);
+		}
+	}
+
+	[Fact]
 	public void TheMenuListShowsPlayerInfoTheItemsAndTheLoginBonusList()
 	{
 		using (var server = Home()) {
@@ -325,6 +346,53 @@ public class FriendMenuTests
 			GameObject.Find("Title").SendMessage("infoOkButtonCallback");
 			Assert.True(StandIn.Until(() => File.Exists(Path.Combine(save, "dldata", "xml_enemydata.dat"))));
 			Assert.Equal(2, server.Requests.Count(r => r == "GET /patch/patch001.zip"));
+		}
+	}
+
+	[Fact]
+	public void ACampaignListThatDoesNotComeShowsTheNetworkErrorAndBackLeaves()
+	{
+		using (var server = Home()) {
+			Tap("Menu/m_HeaderRoot", "OnClickButtonMenu");
+			server.Dispose();
+			Row(1);
+			Assert.Equal("Could not connect to the server.", Text(Popup));
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+			Tap("menu_sub_root/option_campaign_select(Clone)/btn_back");
+			Assert.True(StandIn.Until(() => GameObject.Find("menu_sub_root/option_campaign_select(Clone)") == null));
+		}
+	}
+
+	[Fact]
+	public void AFriendRequestTheServerNeverGetsShowsTheNetworkError()
+	{
+		using (var server = Home()) {
+			Tap("Menu/m_FooterRoot", "OnClickTabFriend");
+			Tap(Friend + "/friend_tab/pos/3.btn_invite");
+			Type(Invite + "/input/input_frame/input_value", "SORA5555");
+			Tap(Invite + "/btn_search");
+			string found = "menu_sub_root/friend_window_invite(Clone)/friend_entry_check_popup(Clone)/pos";
+			Assert.Equal("Sora", Text(found + "/friend_list_pos/friend_list_02(Clone)/base/name/txt"));
+			server.Dispose();
+			Tap(found + "/btn_yes");
+			Assert.Equal("Could not connect to the server.", Text(Popup));
+		}
+	}
+
+	[Fact]
+	public void TheBackKeyAsksToQuitAfterTheCooperatorRewardPopup()
+	{
+		using (var server = Home()) {
+			Tap("Menu/m_FooterRoot", "OnClickTabQuest");
+			// The login's reply as a day with a cooperator reward brings it.
+			SaveData.bGetCooperatorBonus = false;
+			SCAPI_Login.Data.COOPERATE_INFO.cooperate_reward_point = 5;
+			Tap("Menu/m_FooterRoot", "OnClickTabHome");
+			Tap("menu_sub_root/common_popup_1btn(Clone)/pos/btn_ok");
+			Assert.True(StandIn.Until(() => !ServerClient.Instance.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu()));
+			EngineLoop.Frames(30);
+			EngineLoop.PressKey(KeyCode.Escape);
+			Assert.True(StandIn.Until(() => GameObject.Find("GameSystem/Panel_Center_Center/common_popup_2btn(Clone)") != null));
 		}
 	}
 }

@@ -60,4 +60,18 @@ public class NetworkTests
 			Assert.Equal("POST /user/profile/update/userRank/s9@t9/7", server.Requests[2]);
 		}
 	}
+
+	[Fact]
+	public void TheSubstoryGradeListKeepsTheRegeneratedToken()
+	{
+		using (var server = StandIn.Start("game/substory/list/grade", Ok, "user/profile/update/userRank", Ok)) {
+			ServerClient sc = Start(server);
+			sc.SESSION_ID = "s1";
+			sc.ACCESS_TOKEN = "t1";
+			sc.Request(ServerClient.SEQ.SUBSTORY_GRADE_LIST, 1);
+			sc.Request(ServerClient.SEQ.USER_RANK, 5);
+			Assert.True(EngineLoop.RunUntil(() => !sc.IsBusy(), 600));
+			Assert.Equal("POST /user/profile/update/userRank/s1@t2/5", server.Requests[1]);
+		}
+	}
 }

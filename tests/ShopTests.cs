@@ -250,4 +250,16 @@ public class ShopTests
 			Assert.True(StandIn.Until(() => !badge.activeSelf));
 		}
 	}
+
+	[Fact]
+	public void AShopListThatDoesNotComeShowsTheErrorAndTheBackButtonLeaves()
+	{
+		using (var server = Home()) {
+			server.Dispose();
+			Tap("Menu/m_FooterRoot", "OnClickTabShop");
+			Tap(Shop + "/common_popup_1btn(Clone)/pos/btn_ok");
+			Tap(Shop + "/btn_back");
+			Assert.True(StandIn.Until(() => At(Shop) == null));
+		}
+	}
 }

@@ -162,6 +162,40 @@ public class SpecialTests
 		}
 	}
 
+	[Fact]
+	public void CancellingTheNotEnoughAPPopupOnTheSubstoryLevelsRefreshesAPAgain()
+	{
+		using (var server = StartToSpecialTop()) {
+			Tap("menu_sub_root/menu_special_top(Clone)", "QuestToRecommend");
+			string levels = "menu_sub_root/substory_level_root(Clone)";
+			Assert.Equal("Yuki's Dream", Label(levels + "/title/subject"));
+			Assert.True(StandIn.Until(() => Find(levels + "/m_scrollObject/listObj2(Clone)[1]") != null && !ServerClient.Instance.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu()));
+			EngineLoop.Frames(30);
+			SaveData.Data.ap = 0;
+			Find(levels + "/m_scrollObject/listObj2(Clone)[1]").SendMessage("onButton");
+			Assert.Equal("Not enough AP", Label("menu_sub_root/common_popup_2btn(Clone)/pos/title_txt"));
+			int asked = server.Requests.Count(r => r.StartsWith("POST /user/ap/update/"));
+			Tap("menu_sub_root/common_popup_2btn(Clone)/pos/btn_no");
+			Assert.True(StandIn.Until(() => server.Requests.Count(r => r.StartsWith("POST /user/ap/update/")) > asked));
+		}
+	}
+
+	[Fact]
+	public void WithARecommendedBannerButNoWeeklyInfoTheTopStillOpensTheTermList()
+	{
+		MenuSpecialRecollection.isBackRecollections = false;
+		using (var server = StandIn.StartToHome()) {
+			Tap("menu_sub_root/webview(Clone)/pos/btn_close");
+			Tap("menu_sub_root/home_root(Clone)/buttons/btn_special");
+			Assert.True(StandIn.Until(() => SCAPI_EventStageEntrance.Data.RESULT == 1 && SCAPI_EventStageEntrance.Data.WEEK_STAGE_INFO != null));
+			SCAPI_EventStageEntrance.Data.WEEK_STAGE_INFO = null;
+			Assert.Equal("Try today's recommended quest!", Label("menu_sub_root/menu_special_top(Clone)/m_message"));
+			Tap("menu_sub_root/menu_special_top(Clone)", "QuestToTerm");
+			Tap("menu_sub_root/special_root(Clone)/scroll_offset/scrollview/listObj(Clone)");
+			Assert.Equal("Spring Dream", Label(Levels + "/title/subject"));
+		}
+	}
+
 	const string Ranking = "menu_sub_root/ranking_root(Clone)";
 	const string Detail = "menu_sub_root/ranking_detail(Clone)";
 
@@ -220,6 +254,19 @@ public class SpecialTests
 			Tap(Ranking, "OnClick_PastRanking");
 			Assert.Equal("Winter Masters", Label("menu_sub_root/past_ranking(Clone)/scrollview/prefabListItem(Clone)/stageName"));
 			Assert.True(Asked(server, "POST /rankingstage/list/get/past/", "/0"));
+		}
+	}
+
+	[Fact]
+	public void PastRankingsThatDoNotComeLeaveByTheBackButton()
+	{
+		using (var server = StartToSpecialTop()) {
+			Tap("menu_sub_root/menu_special_top(Clone)", "QuestToDreamMasters");
+			Assert.True(StandIn.Until(() => Find(Ranking) != null));
+			server.Dispose();
+			Tap(Ranking, "OnClick_PastRanking");
+			Tap("menu_sub_root/past_ranking(Clone)/buttonBack");
+			Assert.True(StandIn.Until(() => Find("menu_sub_root/past_ranking(Clone)") == null));
 		}
 	}
 }
