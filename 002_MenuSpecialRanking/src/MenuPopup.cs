@@ -7,28 +7,28 @@ public class MenuPopup
 {
 	public enum PopupId
 	{
-		player = 7,
+		player = (int)POPUP.PLAYER_PROFILE,
 	}
 
 	// Frames the switch animation takes to open or close a popup.
 	const int MOVE_FRAMES = 10;
 
 	static readonly Dictionary<int, string> prefabNames = new Dictionary<int, string> {
-		{1, "popup_diver_sort"},
-		{2, "normal_check_popup"},
-		{3, "diver_profile_window"},
-		{4, "menu/menu_common/common_popup_1btn"},
-		{5, "menu/menu_common/common_popup_2btn"},
-		{6, "menu/menu_common/common_popup_3btn"},
-		{7, "player_info_root"},
-		{8, "friend_sort_popup"},
-		{9, "menu/menu_common/common_popup_1btn_small"},
-		{10, "menu/menu_common/common_popup_2btn_small"},
-		{11, "menu/menu_common/webview"},
-		{12, "menu/menu_common/webview"},
-		{13, "login_greadup"},
-		{14, "login_season_change"},
-		{15, "mission_detail"},
+		{(int)POPUP.SORT, "popup_diver_sort"},
+		{(int)POPUP.GACHA, "normal_check_popup"},
+		{(int)POPUP.PROFILE, "diver_profile_window"},
+		{(int)POPUP.COMMON_1BTN, "menu/menu_common/common_popup_1btn"},
+		{(int)POPUP.COMMON_2BTN, "menu/menu_common/common_popup_2btn"},
+		{(int)POPUP.COMMON_3BTN, "menu/menu_common/common_popup_3btn"},
+		{(int)POPUP.PLAYER_PROFILE, "player_info_root"},
+		{(int)POPUP.FRIEND_SORT, "friend_sort_popup"},
+		{(int)POPUP.COMMON_1BTN_SMALL, "menu/menu_common/common_popup_1btn_small"},
+		{(int)POPUP.COMMON_2BTN_SMALL, "menu/menu_common/common_popup_2btn_small"},
+		{(int)POPUP.WEBVIEW, "menu/menu_common/webview"},
+		{(int)POPUP.UNI_WEBVIEW, "menu/menu_common/webview"},
+		{(int)POPUP.GRADEUP, "login_greadup"},
+		{(int)POPUP.SEASON_CHANGE, "login_season_change"},
+		{(int)POPUP.MISSION_DETAIL, "mission_detail"},
 	};
 
 	// The open popup; the side scroller points it at the profile page it shows. Null once closed.
@@ -50,11 +50,11 @@ public class MenuPopup
 		}
 		GameObject prefab = Resources.Load(prefabNames[popID]) as GameObject;
 		Object = NGUITools.AddChild(parent, prefab);
-		scroller = popID == 3 && bScroll ? parent.GetComponent<DiverProfileScroller>() : null;
+		scroller = popID == (int)POPUP.PROFILE && bScroll ? parent.GetComponent<DiverProfileScroller>() : null;
 		if (scroller != null) {
 			scroller.SetChildObject(prefab, Object);
 		}
-		if (popID == 11 || popID == 12) {
+		if (popID == (int)POPUP.WEBVIEW || popID == (int)POPUP.UNI_WEBVIEW) {
 			WebViewController web = Object.GetComponentInChildren<WebViewController>();
 			if (web != null) {
 				web.LoadUrl(param);
