@@ -75,10 +75,10 @@ public class MenuSubRoot : MonoBehaviour
         EVOLVE_EVENT = (int)SUB_MENU.EVOLVE_EVENT,
         EVOLVE_RESULT = (int)SUB_MENU.EVOLVE_RESULT,
     }
-    public enum PopupID { DIVER_SORT = 1, POPUP_1BTN = 4, POPUP_2BTN = 5 }
-    public static class POPUP_KIND { public const int COMMON_POPUP_1BTN = 4, WINDOW_SUB_WEBVIEW_CLOSE = 11, WINDOW_DRIVER_WEBVIEW = 11; }
+    public enum PopupID { DIVER_SORT = (int)global::POPUP.SORT, POPUP_1BTN = (int)global::POPUP.COMMON_1BTN, POPUP_2BTN = (int)global::POPUP.COMMON_2BTN }
+    public static class POPUP_KIND { public const int COMMON_POPUP_1BTN = (int)global::POPUP.COMMON_1BTN, WINDOW_SUB_WEBVIEW_CLOSE = (int)global::POPUP.WEBVIEW, WINDOW_DRIVER_WEBVIEW = (int)global::POPUP.WEBVIEW; }
     // Read through the instance (Menu.MenuSubRoot.POPUP.X). PARENT_ID.INFO is passed as the wait.
-    public class PopupTable { public readonly int COMMON_ERROR_1BTN = 4, COMMON_POPUP_1_BTN = 4, COMMON_INFO_WEBVIEW = 11, WEBVIEW = 11; }
+    public class PopupTable { public readonly int COMMON_ERROR_1BTN = (int)global::POPUP.COMMON_1BTN, COMMON_POPUP_1_BTN = (int)global::POPUP.COMMON_1BTN, COMMON_INFO_WEBVIEW = (int)global::POPUP.WEBVIEW, WEBVIEW = (int)global::POPUP.WEBVIEW; }
     public class ParentTable { public readonly int OPTION = (int)SUB_MENU.MENU_SELECT, INFO = 20; }
     public readonly PopupTable POPUP = new PopupTable(), POPUP_ID = new PopupTable();
     public readonly ParentTable PARENT_ID = new ParentTable(), SECOND_PARENT_ID = new ParentTable();
