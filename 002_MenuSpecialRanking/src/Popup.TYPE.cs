@@ -3,6 +3,6 @@ public static class Popup
 {
 	public static class TYPE
 	{
-		public const int ONE_BUTTON = 4;
+		public const int ONE_BUTTON = (int)POPUP.COMMON_1BTN;
 	}
 }
