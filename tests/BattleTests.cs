@@ -31,9 +31,9 @@ public class BattleTests
 	{
 		BlockObject[,] f = SingletonMonoBehaviour<GameFieldGemManager>.Instance.fieldBlocks;
 		var steps = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) };
-		bool Is(int x, int y, ELEMENT e) => 0 <= x && x < 7 && 0 <= y && y < 8 && f[x, y].element == e;
+		bool Is(int x, int y, ELEMENT e) => 0 <= x && x < GlobalDefine.fieldX && 0 <= y && y < GlobalDefine.fieldY && f[x, y].element == e;
 		var chain = (from e in new[] { ELEMENT.BLUE, ELEMENT.GREEN, ELEMENT.WHITE, ELEMENT.RED, ELEMENT.LIFE, ELEMENT.PURPLE }
-			from x in Enumerable.Range(0, 7) from y in Enumerable.Range(0, 8) from a in steps from b in steps
+			from x in Enumerable.Range(0, GlobalDefine.fieldX) from y in Enumerable.Range(0, GlobalDefine.fieldY) from a in steps from b in steps
 			where (a.Item1 + b.Item1, a.Item2 + b.Item2) != (0, 0) && Is(x, y, e) && Is(x + a.Item1, y + a.Item2, e) && Is(x + a.Item1 + b.Item1, y + a.Item2 + b.Item2, e)
 			select new[] { (x, y), (x + a.Item1, y + a.Item2), (x + a.Item1 + b.Item1, y + a.Item2 + b.Item2) }).First();
 		TextWriter err = Console.Error, log = new StringWriter();

@@ -40,8 +40,8 @@ public class StageTests
 
 			// A field with no chain left gets one made.
 			GameFieldGemManager gems = SingletonMonoBehaviour<GameFieldGemManager>.Instance;
-			for (int y = 0; y < 8; y++) {
-				for (int x = 0; x < 7; x++) {
+			for (int y = 0; y < GlobalDefine.fieldY; y++) {
+				for (int x = 0; x < GlobalDefine.fieldX; x++) {
 					field[x, y].element = (ELEMENT)((x + 3 * y) % 6);
 				}
 			}

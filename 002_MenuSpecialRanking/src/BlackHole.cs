@@ -107,8 +107,8 @@ public class BlackHole
 			}
 			return list;
 		}
-		for (int y = 0; y < 8; ++y) {
-			for (int x = 0; x < 7; ++x) {
+		for (int y = 0; y < GlobalDefine.fieldY; ++y) {
+			for (int x = 0; x < GlobalDefine.fieldX; ++x) {
 				int d = Mathf.Max(Mathf.Abs(x - data.posX), Mathf.Abs(y - data.posY));
 				if (d > 0 && d >= data.minRange && d <= data.maxRange) list.Add(BlockObject.PackedXY(x, y));
 			}
