@@ -82,7 +82,7 @@ public class MenuDiverInventory : SingletonMonoBehaviour<MenuDiverInventory>
 		}
 		// FILTER_RARITY: ONE (2) is rarity 0.
 		int rarity;
-		if (RaritySortFilter != FILTER_ALL && int.TryParse(RaritySortFilter, out rarity) && data.rarity != rarity - 2) {
+		if (RaritySortFilter != FILTER_ALL && int.TryParse(RaritySortFilter, out rarity) && data.rarity != rarity - (int)FILTER_RARITY.ONE) {
 			return false;
 		}
 		if (CategorySortFilter != FILTER_ALL) {
