@@ -33,7 +33,7 @@ public class MenuFaceIcon : MonoBehaviour
 	}
 
 	static readonly Dictionary<int, string> flagNames = new Dictionary<int, string> {
-		{3, "icon_new"}, {4, "icon_party"}, {5, "mask"}, {7, "banner_peke"}, {8, "badge_bonus"}, {19, "icon_lock"},
+		{(int)ONLY_VIEW_ID.FACE_ICON_FLAG_NEW, "icon_new"}, {(int)ONLY_VIEW_ID.FACE_ICON_FLAG_PARTY, "icon_party"}, {(int)ONLY_VIEW_ID.FACE_ICON_FLAG_ERROR, "mask"}, {(int)ONLY_VIEW_ID.FACE_ICON_FLAG_KIND_SELECT, "banner_peke"}, {(int)ONLY_VIEW_ID.FACE_ICON_FLAG_BONUS_BADGE, "badge_bonus"}, {(int)ONLY_VIEW_ID.FACE_ICON_FLAG_LOCK, "icon_lock"},
 	};
 
 	// Frame names by rarity 0-5: N bronze, silver, gold; R platinum, black, titanium.
