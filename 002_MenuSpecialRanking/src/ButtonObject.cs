@@ -15,7 +15,7 @@ public class ButtonObject : MonoBehaviour
 	
 	[HideInInspector]
 	[SerializeField]
-	public bool LockEnable = true; // ボタン押下ロック（#34229対処）
+	public bool LockEnable = true; // ボタン押下ロック
 	[HideInInspector]
 	[SerializeField]
 	private bool backButton;
