@@ -140,57 +140,57 @@ public class DiverManager
 			// friendIndex is set the last slot is the helper.
 			for (int i = 0; i < 5 && i < count; i++)
 			{
-				int num = instance.divers[i];
-				int num2 = 0;
-				int num3 = 1;
-				int num4 = 1;
-				int num5 = 1;
-				int num6 = 1;
-				int num7 = 1;
+				int slot = instance.divers[i];
+				int diverId = 0;
+				int hp = 1;
+				int atk = 1;
+				int heal = 1;
+				int skillLevel = 1;
+				int level = 1;
 				int overLap = 0;
-				int num8 = 0;
+				int masterCount = 0;
 				DiverObject.TYPE type = DiverObject.TYPE.MEMBER;
-				int count2 = instance.divers.Count;
+				int ownCount = instance.divers.Count;
 				// With a helper present, the final entry of instance.divers is a cooperator index,
 				// not a save-data diver index.
 				if (instance.friendIndex >= 0)
 				{
-					count2--;
+					ownCount--;
 				}
-				if (i < count2)
+				if (i < ownCount)
 				{
-					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(num);
-					num2 = diverInfoIndex.DiverID;
-					num3 = diverInfoIndex.hp;
-					num4 = diverInfoIndex.atk;
-					num5 = diverInfoIndex.heal;
-					num6 = diverInfoIndex.SkillLevel;
-					num7 = diverInfoIndex.Level;
+					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(slot);
+					diverId = diverInfoIndex.DiverID;
+					hp = diverInfoIndex.hp;
+					atk = diverInfoIndex.atk;
+					heal = diverInfoIndex.heal;
+					skillLevel = diverInfoIndex.SkillLevel;
+					level = diverInfoIndex.Level;
 					// Only slot 0 is the leader. MasterCnt is taken from save data only for the
 					// leader; other own members keep 0.
 					type = ((i == 0) ? DiverObject.TYPE.LEADER : DiverObject.TYPE.MEMBER);
 					if (i == 0)
 					{
-						num8 = SaveData.Data.MasterCnt;
+						masterCount = SaveData.Data.MasterCnt;
 					}
 					overLap = diverInfoIndex.overlap_count;
 				}
-				else if (num < SaveData.GetCooperatorCount() && instance.friendIndex >= 0)
+				else if (slot < SaveData.GetCooperatorCount() && instance.friendIndex >= 0)
 				{
-					SaveData.FriendInfo cooperatorIndex = SaveData.GetCooperatorIndex(num);
+					SaveData.FriendInfo cooperatorIndex = SaveData.GetCooperatorIndex(slot);
 					SaveData.DiverInfo friendInfoToDiverInfo = SaveData.GetFriendInfoToDiverInfo(cooperatorIndex);
-					num2 = friendInfoToDiverInfo.DiverID;
-					num3 = friendInfoToDiverInfo.hp;
-					num4 = friendInfoToDiverInfo.atk;
-					num5 = friendInfoToDiverInfo.heal;
+					diverId = friendInfoToDiverInfo.DiverID;
+					hp = friendInfoToDiverInfo.hp;
+					atk = friendInfoToDiverInfo.atk;
+					heal = friendInfoToDiverInfo.heal;
 					type = ((!(cooperatorIndex.Type == "guest")) ? DiverObject.TYPE.FRIEND : DiverObject.TYPE.GUEST);
-					num6 = cooperatorIndex.SkillLevel;
-					num7 = friendInfoToDiverInfo.Level;
-					num8 = cooperatorIndex.MasterCnt;
+					skillLevel = cooperatorIndex.SkillLevel;
+					level = friendInfoToDiverInfo.Level;
+					masterCount = cooperatorIndex.MasterCnt;
 					overLap = cooperatorIndex.OverlapCount;
 				}
 				// A negative slot value marks an empty slot and creates no diver object.
-				if (num < 0)
+				if (slot < 0)
 				{
 					continue;
 				}
@@ -198,39 +198,39 @@ public class DiverManager
 				DiverObject component = gameObject.GetComponent<DiverObject>();
 				// An ID with no master entry is skipped after its GameObject has already been
 				// instantiated, and it adds nothing to the party totals.
-				if (diverData.DiverSets.ContainsKey(num2))
+				if (diverData.DiverSets.ContainsKey(diverId))
 				{
-					int image_id = diverData.DiverSets[num2].image_id;
-					int skill_id = diverData.DiverSets[num2].skill_id;
-					int skill_id_auto = diverData.DiverSets[num2].skill_id_auto;
+					int image_id = diverData.DiverSets[diverId].image_id;
+					int skill_id = diverData.DiverSets[diverId].skill_id;
+					int skill_id_auto = diverData.DiverSets[diverId].skill_id_auto;
 					if (list != null)
 					{
 						// On special stages, a listed diver swaps its auto skill for the special
 						// one, but only when that special ID is positive.
 						foreach (int item in list)
 						{
-							if (item == num2 && 0 < diverData.DiverSets[num2].skill_id_auto_special)
+							if (item == diverId && 0 < diverData.DiverSets[diverId].skill_id_auto_special)
 							{
-								skill_id_auto = diverData.DiverSets[num2].skill_id_auto_special;
+								skill_id_auto = diverData.DiverSets[diverId].skill_id_auto_special;
 								break;
 							}
 						}
 					}
-					ELEMENT element = (ELEMENT)diverData.DiverSets[num2].attribution;
-					ELEMENT sub_element = (ELEMENT)diverData.DiverSets[num2].attribution_sub;
+					ELEMENT element = (ELEMENT)diverData.DiverSets[diverId].attribution;
+					ELEMENT sub_element = (ELEMENT)diverData.DiverSets[diverId].attribution_sub;
 					// Friend and guest icons always take icon position 4; own members use their
 					// slot index.
-					component.CreateDiverIcon(i, (type != DiverObject.TYPE.FRIEND && type != DiverObject.TYPE.GUEST) ? i : 4, type, element, sub_element, diverData.DiverSets[num2].rarity, num2, image_id, num7, num6, skill_id, skill_id_auto, num4, num5, overLap, num8);
-					component.Hitpoint = num3;
+					component.CreateDiverIcon(i, (type != DiverObject.TYPE.FRIEND && type != DiverObject.TYPE.GUEST) ? i : 4, type, element, sub_element, diverData.DiverSets[diverId].rarity, diverId, image_id, level, skillLevel, skill_id, skill_id_auto, atk, heal, overLap, masterCount);
+					component.Hitpoint = hp;
 					// Party max HP, current HP and displayed HP are the plain sums of member HP,
 					// accumulated across calls. They are not reset here, unlike Healpoint and
 					// Atkpoint.
-					Hitpoint += num3;
-					MaxHitpoint += num3;
-					DispHitpoint += num3;
-					Healpoint += num5;
-					Atkpoint += num4;
-					component.DiverType = (DiverObject.DIVER_TYPE)diverData.DiverSets[num2].type;
+					Hitpoint += hp;
+					MaxHitpoint += hp;
+					DispHitpoint += hp;
+					Healpoint += heal;
+					Atkpoint += atk;
+					component.DiverType = (DiverObject.DIVER_TYPE)diverData.DiverSets[diverId].type;
 					divers.Add(component);
 					// Voices are registered per diver under a category keyed by diver ID and
 					// indexed by position in voice_skill.
