@@ -469,22 +469,22 @@ public class DiverManager
 
 	private void update_DispHitPoint()
 	{
-		float num = Hitpoint;
-		float num2 = MaxHitpoint;
+		float hp = Hitpoint;
+		float maxHp = MaxHitpoint;
 		if (DispHitpoint != Hitpoint)
 		{
-			int num3 = Hitpoint - DispHitpoint;
+			int step = Hitpoint - DispHitpoint;
 			// Each frame closes 5% of the gap between shown and real HP, truncated toward zero. A
 			// gap of -400 moves -20 this frame; a gap of -10 truncates to 0 and is forced to -1
 			// below, so the display always reaches Hitpoint.
-			num3 = (int)((float)num3 * 0.05f);
-			if (num3 < 0)
+			step = (int)((float)step * 0.05f);
+			if (step < 0)
 			{
-				if (num3 > -1)
+				if (step > -1)
 				{
-					num3 = -1;
+					step = -1;
 				}
-				DispHitpoint += num3;
+				DispHitpoint += step;
 				// Clamp so the step never carries the displayed value past the real one in either
 				// direction.
 				if (DispHitpoint < Hitpoint)
@@ -494,11 +494,11 @@ public class DiverManager
 			}
 			else
 			{
-				if (num3 < 1)
+				if (step < 1)
 				{
-					num3 = 1;
+					step = 1;
 				}
-				DispHitpoint += num3;
+				DispHitpoint += step;
 				if (DispHitpoint > Hitpoint)
 				{
 					DispHitpoint = Hitpoint;
@@ -506,34 +506,34 @@ public class DiverManager
 			}
 			if (!SingletonMonoBehaviour<GameSystem>.Instance.NoHeal)
 			{
-				MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", num / num2);
+				MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", hp / maxHp);
 			}
 			else
 			{
-				MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", 0f / num2);
+				MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", 0f / maxHp);
 			}
 		}
 		else if (!SingletonMonoBehaviour<GameSystem>.Instance.NoHeal)
 		{
 			// The heal-preview bar shows current HP plus the pending heal estimate, capped at a
 			// full bar. With 700 of 1000 HP and an estimate of 500 it shows 1.0, not 1.2.
-			MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", Mathf.Min((num + (float)HealPointEstimate) / num2, 1f));
+			MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", Mathf.Min((hp + (float)HealPointEstimate) / maxHp, 1f));
 		}
 		else
 		{
-			MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", Mathf.Min(num / (float)MaxHitpoint, 1f));
+			MenuUtil.Gauge(lifeGauge, "life_guage_bar_03", Mathf.Min(hp / (float)MaxHitpoint, 1f));
 		}
-		MenuUtil.Gauge(lifeGauge, "life_guage_bar", num / num2);
-		MenuUtil.Gauge(lifeGauge, "life_guage_bar_02", (float)DispHitpoint / num2);
+		MenuUtil.Gauge(lifeGauge, "life_guage_bar", hp / maxHp);
+		MenuUtil.Gauge(lifeGauge, "life_guage_bar_02", (float)DispHitpoint / maxHp);
 		MenuUtil.LabelText(lifeGauge, "life_value", string.Format("{0}/{1}", DispHitpoint, MaxHitpoint), false);
 		// The percent label follows the animated DispHitpoint, not Hitpoint. Any nonzero HP shows
 		// at least 1%, so 3 of 1000 reads 1% instead of 0%.
-		int num4 = Mathf.FloorToInt(100 * DispHitpoint / num2);
-		if (num4 <= 0 && DispHitpoint > 0)
+		int percent = Mathf.FloorToInt(100 * DispHitpoint / maxHp);
+		if (percent <= 0 && DispHitpoint > 0)
 		{
-			num4 = 1;
+			percent = 1;
 		}
-		MenuUtil.LabelText(lifeGauge, "life_percent", string.Format("{0}%", num4), false);
+		MenuUtil.LabelText(lifeGauge, "life_percent", string.Format("{0}%", percent), false);
 		for (int i = 0; i < divers.Count; i++)
 		{
 			if (divers[i] != null)
