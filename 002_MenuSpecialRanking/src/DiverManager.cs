@@ -251,7 +251,7 @@ public class DiverManager
 
 	private void subHitPoint(int point)
 	{
-		float num = Hitpoint;
+		float previousHp = Hitpoint;
 		Hitpoint -= point;
 		// HP is clamped to the range 0 to MaxHitpoint. Negative damage therefore cannot raise HP
 		// above the maximum.
@@ -265,7 +265,7 @@ public class DiverManager
 			List<Remains> list = SingletonMonoBehaviour<GameFieldDiverManager>.Instance.leaderSkill.ToBehave<Remains>();
 			foreach (Remains item in list)
 			{
-				if (item.Defens(num))
+				if (item.Defens(previousHp))
 				{
 					Hitpoint = 1;
 				}
@@ -448,16 +448,16 @@ public class DiverManager
 	{
 		// Integer division runs before the float conversion, so the percentage is truncated: 149
 		// of 300 gives 49, not 49.67. A MaxHitpoint of zero would throw here.
-		float num = 100 * Hitpoint / MaxHitpoint;
+		float percent = 100 * Hitpoint / MaxHitpoint;
 		if (Hitpoint <= 0)
 		{
 			MenuUtil.SetInteger(lifeGauge, null, "caution_lv", 0);
 		}
-		else if (num < 30f)
+		else if (percent < 30f)
 		{
 			MenuUtil.SetInteger(lifeGauge, null, "caution_lv", 2);
 		}
-		else if (num < 50f)
+		else if (percent < 50f)
 		{
 			MenuUtil.SetInteger(lifeGauge, null, "caution_lv", 1);
 		}
