@@ -17,7 +17,7 @@ public class MenuLeaderSelect : MonoBehaviour
 				this.OnClick_BackButton();
 			};
 		}
-		float[,] array = new float[,]
+		float[,] positions = new float[,]
 		{
 			{
 				0f,
@@ -40,7 +40,7 @@ public class MenuLeaderSelect : MonoBehaviour
 				-180f
 			}
 		};
-		EventDelegate.Callback[] array2 = new EventDelegate.Callback[]
+		EventDelegate.Callback[] callbacks = new EventDelegate.Callback[]
 		{
 			new EventDelegate.Callback(this.OnClick_DiverSelect_White),
 			new EventDelegate.Callback(this.OnClick_DiverSelect_Red),
@@ -48,7 +48,7 @@ public class MenuLeaderSelect : MonoBehaviour
 			new EventDelegate.Callback(this.OnClick_DiverSelect_Green),
 			new EventDelegate.Callback(this.OnClick_DiverSelect_Purple)
 		};
-		ELEMENT[] array3 = new ELEMENT[]
+		ELEMENT[] elements = new ELEMENT[]
 		{
 			ELEMENT.WHITE,
 			ELEMENT.RED,
@@ -61,12 +61,12 @@ public class MenuLeaderSelect : MonoBehaviour
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject gameObject = NGUITools.AddChild(this.m_diverPearent, this.m_diverInfo);
-			gameObject.transform.localPosition = new Vector3(array[i, 0], array[i, 1], 1f);
-			MenuDiverInfo component2 = gameObject.GetComponent<MenuDiverInfo>();
+			gameObject.transform.localPosition = new Vector3(positions[i, 0], positions[i, 1], 1f);
+			MenuDiverInfo diverInfo = gameObject.GetComponent<MenuDiverInfo>();
 			// A stored leader of -1 (INVALID_LEADER_ID) means no leader is set for this element.
 			if (SaveData.GetElementLeader(i) == -1)
 			{
-				component2.initWithDiverElementDefaultInfo(array3[i]);
+				diverInfo.initWithDiverElementDefaultInfo(elements[i]);
 			}
 			else
 			{
@@ -74,18 +74,18 @@ public class MenuLeaderSelect : MonoBehaviour
 				DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverInfoIndex.DiverID];
 				// A saved leader whose diver is missing or no longer matches this slot's element
 				// is cleared in the save data and the slot falls back to the default display.
-				if (diverData == null || diverData.attribution != (int)array3[i])
+				if (diverData == null || diverData.attribution != (int)elements[i])
 				{
 					SaveData.UpdateElementLeader(i, -1);
-					component2.initWithDiverElementDefaultInfo(array3[i]);
+					diverInfo.initWithDiverElementDefaultInfo(elements[i]);
 				}
 				else
 				{
-					component2.initWithDiverInfo(diverInfoIndex);
+					diverInfo.initWithDiverInfo(diverInfoIndex);
 				}
 			}
-			UIEventTrigger component3 = gameObject.GetComponent<UIEventTrigger>();
-			EventDelegate.Add(component3.onClick, array2[i]);
+			UIEventTrigger trigger = gameObject.GetComponent<UIEventTrigger>();
+			EventDelegate.Add(trigger.onClick, callbacks[i]);
 		}
 	}
 
