@@ -74,36 +74,36 @@ public class SCAPI_CooperatorList : SCAPI_Base
 						SaveData.Data.cooperatorList.Add(friendInfo);
 					}
 				}
-				using (List<SCAPI_CooperatorList._COOPERATOR_LIST_GUEST>.Enumerator enumerator2 = SCAPI_CooperatorList.Data.COOPERATOR_LIST_GUEST.GetEnumerator())
+				using (List<SCAPI_CooperatorList._COOPERATOR_LIST_GUEST>.Enumerator guestEnumerator = SCAPI_CooperatorList.Data.COOPERATOR_LIST_GUEST.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (guestEnumerator.MoveNext())
 					{
-                        _COOPERATOR_LIST_GUEST current2 = enumerator2.Current;
-						SaveData.FriendInfo friendInfo2 = new SaveData.FriendInfo();
-						friendInfo2.Type = "guest";
+                        _COOPERATOR_LIST_GUEST guest = guestEnumerator.Current;
+						SaveData.FriendInfo guestInfo = new SaveData.FriendInfo();
+						guestInfo.Type = "guest";
 						// Guests have no friend list entry or Facebook id, so these take fixed
 						// values of 0 and null.
-						friendInfo2.FriendListID = 0;
-						friendInfo2.UserID = current2.user_id;
-						friendInfo2.FaceBookListID = null;
-						friendInfo2.UserName = current2.user_name;
-						friendInfo2.Rank = current2.user_rank;
-						friendInfo2.PlayTime = current2.last_play_at;
-						friendInfo2.InventoryDID = current2.diver_inventory_id;
-						friendInfo2.DiverID = current2.diver_id;
-						friendInfo2.Cost = current2.diver_cost;
-						friendInfo2.Level = current2.diver_level;
-						friendInfo2.LifePromote = current2.diver_life_promote;
-						friendInfo2.AttackPromote = current2.diver_attack_promote;
-						friendInfo2.HealPromote = current2.diver_heal_promote;
-						friendInfo2.OverlapCount = current2.diver_overlap_reinforce_count;
-						friendInfo2.SkillLevel = current2.diver_skill_level;
-						friendInfo2.GradeLevel = current2.grade_level;
+						guestInfo.FriendListID = 0;
+						guestInfo.UserID = guest.user_id;
+						guestInfo.FaceBookListID = null;
+						guestInfo.UserName = guest.user_name;
+						guestInfo.Rank = guest.user_rank;
+						guestInfo.PlayTime = guest.last_play_at;
+						guestInfo.InventoryDID = guest.diver_inventory_id;
+						guestInfo.DiverID = guest.diver_id;
+						guestInfo.Cost = guest.diver_cost;
+						guestInfo.Level = guest.diver_level;
+						guestInfo.LifePromote = guest.diver_life_promote;
+						guestInfo.AttackPromote = guest.diver_attack_promote;
+						guestInfo.HealPromote = guest.diver_heal_promote;
+						guestInfo.OverlapCount = guest.diver_overlap_reinforce_count;
+						guestInfo.SkillLevel = guest.diver_skill_level;
+						guestInfo.GradeLevel = guest.grade_level;
 						// As with friends, a guest without master_title_count throws a
 						// NullReferenceException here.
-						friendInfo2.MasterCnt = current2.master_title_count.getMaxCnt();
-						friendInfo2.GachaPoint = current2.cooperate_reward_point_owner;
-						SaveData.Data.cooperatorList.Add(friendInfo2);
+						guestInfo.MasterCnt = guest.master_title_count.getMaxCnt();
+						guestInfo.GachaPoint = guest.cooperate_reward_point_owner;
+						SaveData.Data.cooperatorList.Add(guestInfo);
 					}
 				}
 			}
