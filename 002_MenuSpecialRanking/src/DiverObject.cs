@@ -285,16 +285,16 @@ public class DiverObject : MonoBehaviour
 			else if (prog_id == "rectBreak")
 			{
 				skill = new SkillRectBreak(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal / 100f);
-				float num = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
+				float dmgRate = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
 				// dmg_rate is a percentage clamped to 1x..1000x. For example, 150 becomes 1.5, and
 				// 50 is raised to 1.0, so this skill never lowers attack.
-				this.AttackPowerSkillRate = Mathf.Clamp(num, 1f, 1000f);
+				this.AttackPowerSkillRate = Mathf.Clamp(dmgRate, 1f, 1000f);
 			}
 			else if (prog_id == "crossBreak")
 			{
 				skill = new SkillCrossBreak(skillID, imageID, elementID, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_top, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_right, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_bottom, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal / 100f);
-				float num2 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
-				this.AttackPowerSkillRate = Mathf.Clamp(num2, 1f, 1000f);
+				float dmgRate = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
+				this.AttackPowerSkillRate = Mathf.Clamp(dmgRate, 1f, 1000f);
 			}
 			else if (prog_id == "changeN")
 			{
@@ -303,10 +303,10 @@ public class DiverObject : MonoBehaviour
 			else if (prog_id == "rmN")
 			{
 				skill = new SkillColorBreak(skillID, imageID, elementID, ElementUtil.Element(SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rm_color), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num);
-				float num3 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
+				float dmgRate = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f;
 				// Unlike the break skills, this clamp allows 0, so a dmg_rate below 100 can reduce
 				// the multiplier down to zero.
-				this.AttackPowerSkillRate = Mathf.Clamp(num3, 0f, 1000f);
+				this.AttackPowerSkillRate = Mathf.Clamp(dmgRate, 0f, 1000f);
 			}
 			else if (prog_id == "healColor")
 			{
