@@ -337,23 +337,23 @@ public class DiverObject : MonoBehaviour
 			}
 			else if (prog_id == "directAtkEx")
 			{
-				bool isAll2 = false;
-				string type2 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
-				if (type2 != null && type2 == "all")
+				bool isAll = false;
+				string type = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
+				if (type != null && type == "all")
 				{
-					isAll2 = true;
+					isAll = true;
 				}
-				skill = new SkillDirectAtkEx(skillID, imageID, elementID, (int)(this.AttackPower * SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, isAll2);
+				skill = new SkillDirectAtkEx(skillID, imageID, elementID, (int)(this.AttackPower * SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].num, SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].rc_left, isAll);
 			}
 			else if (prog_id == "directAtkHp")
 			{
-				bool isAll3 = false;
-				string type3 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
-				if (type3 != null && type3 == "all")
+				bool isAll = false;
+				string type = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
+				if (type != null && type == "all")
 				{
-					isAll3 = true;
+					isAll = true;
 				}
-				skill = new SkillDirectAtkHp(skillID, imageID, elementID, (int)(this.AttackPower * SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal, isAll3);
+				skill = new SkillDirectAtkHp(skillID, imageID, elementID, (int)(this.AttackPower * SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].dmg_rate / 100f), SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].p_heal, isAll);
 			}
 			else if (prog_id == "statusChange")
 			{
@@ -398,8 +398,8 @@ public class DiverObject : MonoBehaviour
 			else if (prog_id == "counter")
 			{
 				bool isCounterAttack = false;
-				string type4 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
-				if (type4 != null && type4 == "counter")
+				string type = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID].type;
+				if (type != null && type == "counter")
 				{
 					isCounterAttack = true;
 				}
@@ -416,18 +416,18 @@ public class DiverObject : MonoBehaviour
 			}
 			else if (prog_id == "drain")
 			{
-				SkillsData.SkillData skillData2 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
-				skill = new SkillDrainHp(skillID, imageID, elementID, skillData2.dmg_rate, skillData2.dst_color, skillData2.p_heal, skillData2.type, skillData2.src_color);
+				SkillsData.SkillData skillData = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
+				skill = new SkillDrainHp(skillID, imageID, elementID, skillData.dmg_rate, skillData.dst_color, skillData.p_heal, skillData.type, skillData.src_color);
 			}
 			else if (prog_id == "poison")
 			{
-				SkillsData.SkillData skillData3 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
-				skill = new SkillPoison(skillID, imageID, elementID, skillData3.dmg_rate, skillData3.type, skillData3.src_color, skillData3.num);
+				SkillsData.SkillData skillData = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
+				skill = new SkillPoison(skillID, imageID, elementID, skillData.dmg_rate, skillData.type, skillData.src_color, skillData.num);
 			}
 			else if (prog_id == "explosivepower")
 			{
-				SkillsData.SkillData skillData4 = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
-				skill = new SkillExplosivePower(skillID, imageID, elementID, skillData4.dmg_rate, skillData4.dst_color, skillData4.p_heal, skillData4.type, skillData4.src_color, skillData4.num);
+				SkillsData.SkillData skillData = SingletonMonoBehaviour<GameSystem>.Instance.skillData.SkillSets[skillID];
+				skill = new SkillExplosivePower(skillID, imageID, elementID, skillData.dmg_rate, skillData.dst_color, skillData.p_heal, skillData.type, skillData.src_color, skillData.num);
 			}
 			else if (prog_id == "dropUpColor")
 			{
