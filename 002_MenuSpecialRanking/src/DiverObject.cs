@@ -554,12 +554,10 @@ public class DiverObject : MonoBehaviour
 	{
 		// The scan assumes fieldBlocks is at least 7 by 9. Every block reserved for a skill is
 		// appended to selList, so repeated calls add the same blocks again.
-		int num = 7;
-		int num2 = 9;
 		BlockObject[,] fieldBlocks = SingletonMonoBehaviour<GameSystem>.Instance.field.GemManager.fieldBlocks;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < GameFieldParam.PUZZLE_GRID_MAX_X; i++)
 		{
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < GameFieldParam.PUZZLE_GRID_MAX_Y; j++)
 			{
 				if (fieldBlocks[i, j].Test(BlockObject.BLOCK_STATUS.BLOCK_SKILL_RESERVE))
 				{
