@@ -569,18 +569,18 @@ public class DiverManager
 	public void SetHealPoint(int point, bool is_full = false)
 	{
 		addHitpoint(point);
-		GameObject gameObject = SingletonMonoBehaviour<GameSystem>.Instance.Panel_Bottom.transform.Find("faceicon_tree").gameObject;
-		MenuUtil.SetTrigger(gameObject, null, "recover");
-		GameObject gameObject2 = SingletonMonoBehaviour<GameSystem>.Instance.Panel_Bottom.transform.Find("life_guage").gameObject;
-		MenuUtil.LabelText(gameObject2, "recover_value", point.ToString(), false);
+		GameObject faceIconTree = SingletonMonoBehaviour<GameSystem>.Instance.Panel_Bottom.transform.Find("faceicon_tree").gameObject;
+		MenuUtil.SetTrigger(faceIconTree, null, "recover");
+		GameObject lifeGaugeObject = SingletonMonoBehaviour<GameSystem>.Instance.Panel_Bottom.transform.Find("life_guage").gameObject;
+		MenuUtil.LabelText(lifeGaugeObject, "recover_value", point.ToString(), false);
 		if (is_full)
 		{
-			MenuUtil.SetTrigger(gameObject2, null, "recover_all");
+			MenuUtil.SetTrigger(lifeGaugeObject, null, "recover_all");
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("liferecovery_full");
 		}
 		else
 		{
-			MenuUtil.SetTrigger(gameObject2, null, "recover");
+			MenuUtil.SetTrigger(lifeGaugeObject, null, "recover");
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("liferecovery");
 		}
 	}
