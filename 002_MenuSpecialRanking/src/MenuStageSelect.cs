@@ -1418,14 +1418,14 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					btn_nn.enableBack();
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 1;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1478,28 +1478,28 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_3btn(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_close").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_close").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					btn_nn.enableBack();
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_01").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_01").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 1;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					MenuUtil.LabelText(obj, "pos/btn_01/txt", SingletonMonoBehaviour<MessageData>.Instance.Get( "menu", "ss_pop_extend_btn" ),false);
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_02").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_02").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 2;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					MenuUtil.LabelText(obj, "pos/btn_02/txt", SingletonMonoBehaviour<MessageData>.Instance.Get( "menu", "ss_pop_intension_btn" ),false);
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_03").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_03").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 3;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1541,7 +1541,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1567,14 +1567,14 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					btn_nn.enableBack();
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 1;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1615,7 +1615,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn_small(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1652,7 +1652,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn_small(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1675,7 +1675,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn_small(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1708,14 +1708,14 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
 					btn_nn.enableBack();
 				}
 				
-				btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>());
+				btn_nn = obj.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO + 1;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1743,7 +1743,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn_small(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
@@ -1767,7 +1767,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				GameObject obj = base.gameObject.transform.Find("../common_popup_1btn_small(Clone)").gameObject;
 				
-				ButtonObject btn_nn = ((ButtonObject)obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>());
+				ButtonObject btn_nn = obj.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
 				if(btn_nn != null) {
 					btn_nn.callBackParam = (int)MAP_SEQ.POPUP_INFO;
 					btn_nn.callBack = new ButtonObject.callbackButton( selectCallback );
