@@ -17,7 +17,7 @@ public class EnemyAttackHeavy : EnemyAttack
         /// <summary>
         /// 石のuid
         /// </summary>
-        public int uid = (int)(-1);
+        public int uid = -1;
 
         /// <summary>
         /// 重さ

@@ -293,7 +293,7 @@ public class MapData : MonoBehaviour {
         public int lockOn = -1;             // lockOn
         public string action;               // action
         public string actionName;           // actionName
-        public int actionParam = (int)0;    // actionParam
+        public int actionParam = 0;         // actionParam
         public string actionParamString;    // actionParamString
         public string actionColorParam;     // actionColorParam
         public string voice;                // voice

@@ -393,11 +393,11 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 			ButtonObject yes = pause_yn.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
 			// The yes button sends param 1 and the no button sends 0; selectCallback_YN switches
 			// on param.
-			yes.callBackParam = (int)1;
+			yes.callBackParam = 1;
 			yes.callBack = selectCallback_YN;
 
 			ButtonObject no = pause_yn.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-			no.callBackParam = (int)0;
+			no.callBackParam = 0;
 			no.callBack = selectCallback_YN;
 
 			MenuUtil.SetBool(pause_yn, null, "switch", true);
@@ -537,10 +537,10 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 				MenuUtil.LabelText( pause_yn, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu",	"gf_continue_yn_info" ));
 
 				ButtonObject yes = pause_yn.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-				yes.callBackParam = (int)1;
+				yes.callBackParam = 1;
 				yes.callBack = selectCallback_YN2;
 				ButtonObject no = pause_yn.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-				no.callBackParam = (int)0;
+				no.callBackParam = 0;
 				no.callBack = selectCallback_YN2;
 
 				MenuUtil.SetBool( pause_yn, null, "switch", true );
@@ -574,10 +574,10 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 				MenuUtil.LabelText( pause_yn, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu",	"pause_yn" ));
 
 				ButtonObject yes = pause_yn.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-				yes.callBackParam = (int)1;
+				yes.callBackParam = 1;
 				yes.callBack = selectCallback_YN;
 				ButtonObject no = pause_yn.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-				no.callBackParam = (int)0;
+				no.callBackParam = 0;
 				no.callBack = selectCallback_YN;
 
 				MenuUtil.SetBool( pause_yn, null, "switch", true );
@@ -637,7 +637,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 		ButtonsObject basicButton = pause.GetComponent<ButtonsObject>();
 		if(null != basicButton)
 		{
-			basicButton.callBackParam = (int)0;
+			basicButton.callBackParam = 0;
 			// The callback is reassigned on every pause, so each button press reaches
 			// selectCallback.
 			basicButton.callBack = selectCallback;
@@ -725,10 +725,10 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>
 
 			ButtonObject yes = app_end_yn.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
 			// Unlike the pause popups, yes sends 0 and no sends 1 here.
-			yes.callBackParam = (int)0;
+			yes.callBackParam = 0;
 			yes.callBack = selectCallbackQuit;
 			ButtonObject no = app_end_yn.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-			no.callBackParam = (int)1;
+			no.callBackParam = 1;
 			no.callBack = selectCallbackQuit;
 			// The back key cancels the quit.
 			no.enableBack();
