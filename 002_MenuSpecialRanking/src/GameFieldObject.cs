@@ -289,12 +289,12 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
         }
         if (!RootViewController.aspect5x8 && frame_gauge != null)
         {
-            GameObject cover_L = frame_gauge.transform.Find("01_Flame_left/cover").gameObject as GameObject;
+            GameObject cover_L = frame_gauge.transform.Find("01_Flame_left/cover").gameObject;
             if (cover_L != null)
             {
                 cover_L.SetActive(false);
             }
-            GameObject cover_R = frame_gauge.transform.Find("01_Flame_right/cover").gameObject as GameObject;
+            GameObject cover_R = frame_gauge.transform.Find("01_Flame_right/cover").gameObject;
             if (cover_R != null)
             {
                 cover_R.SetActive(false);
@@ -2419,7 +2419,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
                                                     if (0 < diver.buffTurnLeft)
                                                     {
                                                         // 先に％アップ
-                                                        point = (int)((int)(point * (diver.buffAtkRate * 0.01)));
+                                                        point = (int)(point * (diver.buffAtkRate * 0.01));
                                                         // その後に数値アップ
                                                         point += diver.buffAtkDmg;
                                                     }
@@ -2560,7 +2560,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
                 }
 
                 // 今回行うダメージ
-                ATTACK_TYPE attackType = (ATTACK_TYPE)((GameStatus == GAME_STATUS.BLOCK_ATTACK) ? ATTACK_TYPE.NORMAL : ATTACK_TYPE.SKILL);
+                ATTACK_TYPE attackType = (GameStatus == GAME_STATUS.BLOCK_ATTACK) ? ATTACK_TYPE.NORMAL : ATTACK_TYPE.SKILL;
                 // ターゲットをセット
                 enemy_manager.GetTargetEnemyEstimateBegin();
 

@@ -139,7 +139,7 @@ public class HeaderRoot : MonoBehaviour {
         Bg.SetBool("switch", flag);
 
         // Bgの表示状態がおかしいので、一度操作する。
-        UISprite bgImg = Bg.transform.FindChild("BgImg").GetComponent<UISprite>() as UISprite;
+        UISprite bgImg = Bg.transform.FindChild("BgImg").GetComponent<UISprite>();
         // Setting alpha to finalAlpha and back forces NGUI to refresh the background when its
         // alpha and finalAlpha disagree, leaving alpha unchanged.
         if (bgImg.alpha != bgImg.finalAlpha)

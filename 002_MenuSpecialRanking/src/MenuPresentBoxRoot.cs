@@ -272,7 +272,7 @@ public class MenuPresentBoxRoot : MonoBehaviour
 			MenuUtil.Active( obj, "faceicon_pos", true );
 			var diver_data		= SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[presentInfo.ItemID];
 			var face			= obj.transform.Find( "faceicon_pos" ).gameObject;
-			var face_object		= (GameObject)NGUITools.AddChild( face, (GameObject)(Resources.Load( "menu/menu_common/faceicon_for_list_simple" ) as GameObject) );
+			var face_object		= NGUITools.AddChild( face, Resources.Load( "menu/menu_common/faceicon_for_list_simple" ) as GameObject );
 		
 			if( face_object != null ) {
 				FaceIconSimpleObject face_obj = face_object.GetComponent<FaceIconSimpleObject>();

@@ -199,7 +199,7 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 		
 		// Assumes OpenPopup creates this clone as a sibling of this object; a different instance
 		// name makes Find return null.
-		GameObject obj = (GameObject)transform.Find( "../common_popup_1btn(Clone)" ).gameObject;
+		GameObject obj = transform.Find( "../common_popup_1btn(Clone)" ).gameObject;
 		ButtonObject btnObj = (ButtonObject)obj.transform.Find( "pos/btn_ok" ).GetComponent( typeof(ButtonObject) );
 		if( btnObj != null ) {
 			btnObj.callBackParam = (int)SEQ.ERROR_POPUP;

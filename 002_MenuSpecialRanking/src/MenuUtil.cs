@@ -1562,7 +1562,7 @@ public class MenuUtil
 				wobj.transform.localScale	 = new Vector3( sc, sc, sc );
 			}
 			
-			((( wobj.transform.FindChild( "bg" ) ).GetComponent<UISprite>() ) as UISprite).color = color;
+			(( wobj.transform.FindChild( "bg" ) ).GetComponent<UISprite>() ).color = color;
 		}
 	}
 

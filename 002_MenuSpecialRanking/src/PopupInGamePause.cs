@@ -51,7 +51,7 @@ public class PopupInGamePause : PopupInGame2Btn
 		EnemyManager enemy_manager = SingletonMonoBehaviour<GameSystem>.Instance.enemy_manager;
 		// Title, stage name and wave labels are filled only when the stage info and enemy manager
 		// exist. Otherwise they keep their prefab text.
-		if ((Object)instance != (Object)null && instance.stageInfo != null && (Object)enemy_manager != (Object)null)
+		if (instance != null && instance.stageInfo != null && enemy_manager != null)
 		{
 			labelTitle.text = ((instance.SpecialStageType > 0) ? instance.stageInfo.info.chapter_title : string.Format("Stage {0}", instance.stageNo));
 			labelMessage.text = instance.stageInfo.info.stage_name;
@@ -59,7 +59,7 @@ public class PopupInGamePause : PopupInGame2Btn
 			labelWave.text = string.Format("BATTLE {0}/{1}", enemy_manager.EnemyWaveCountDisp + 1, enemy_manager.EnemyWaveCountMaxDisp);
 		}
 		// The back key triggers the same handlers as the No button.
-		ButtonObject component = ((Component)buttonNo).GetComponent<ButtonObject>();
+		ButtonObject component = buttonNo.GetComponent<ButtonObject>();
 		component.callBack = delegate(int index, int param)
 		{
 			EventDelegate.Execute(buttonNo.onClick);

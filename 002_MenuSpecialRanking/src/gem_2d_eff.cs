@@ -59,8 +59,8 @@ public class gem_2d_eff : MonoBehaviour {
 	private Vector3 uv11 = new Vector3(1, 1);
 	private Vector3 uv10 = new Vector3(1, 0);
 
-	private Color32 colorW = (Color)new Color(1,1,1,1);
-	private Color32 colorB = (Color)new Color(0,0,0,0);
+	private Color32 colorW = new Color(1,1,1,1);
+	private Color32 colorB = new Color(0,0,0,0);
 
 	//--------------------------------------------------------------
 	void Start() {
