@@ -1465,9 +1465,9 @@ public class MenuSubRoot : MonoBehaviour
             // 閉じるボタン手動セット（今回だけ）
             if (selfClose)
             {
-                // For popups 11 and 12 with selfClose, the web view's close button is rewired to
+                // For the web view popups with selfClose, the web view's close button is rewired to
                 // close the popup and play the NG sound.
-                if (popID == 11 || popID == 12)
+                if (popID == (int)global::POPUP.WEBVIEW || popID == (int)global::POPUP.UNI_WEBVIEW)
                 {
                     GameObject go = MPopup.Object.transform.Find( "../webview(Clone)" ).gameObject;
                     ButtonObject button = go.transform.Find( "pos/btn_close" ).GetComponent<ButtonObject>();
