@@ -180,6 +180,24 @@ public class DiverTests
 	}
 
 	[Fact]
+	public void ASaleTheServerNeverGetsKeepsTheDiver()
+	{
+		using (var server = Open("menu_party_diverlist")) {
+			Tap("menu_sub_root/diverlist(Clone)/sell/btn_sell");
+			int divers = SaveData.Data.diverList.Count;
+			TapRow("menu_sub_root/diverlist(Clone)/scroll_offset/scroll/container", "faceicon_for_list_v2(Clone)", 9);
+			Tap("menu_sub_root/diverlist(Clone)/sell/sell_info/btn_ok");
+			Settle();
+			server.Dispose();
+			StandIn.Tap("menu_sub_root/common_popup_2btn(Clone)/pos/btn_yes");
+			Settle();
+			EngineLoop.Frames(60);
+			Assert.Equal(divers, SaveData.Data.diverList.Count);
+			Assert.Equal("10", Label("menu_sub_root/item_resources(Clone)/lblHaveDiver"));
+		}
+	}
+
+	[Fact]
 	public void GoddessSelectSendsTheChosenGoddessAndMarksItsRow()
 	{
 		using (var server = Open("menu_party_megami")) {

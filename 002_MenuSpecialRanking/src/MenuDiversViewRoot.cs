@@ -522,11 +522,12 @@ public class MenuDiversViewRoot : MonoBehaviour
 	{
 		if (SingletonMonoBehaviour<ServerClient>.Instance.IsBusy()) return;
 
-		// Both outcomes advance, so step 6 deletes the divers locally whether or not the server
-		// reported an error.
+		// An error skips step 6, so the divers stay in the list and the save; step 7 returns to
+		// the list.
 		if (SingletonMonoBehaviour<ServerClient>.Instance.IsError())
 		{
-			++SubSeq;
+			Menu.Instance.DisableFooter(false);
+			SubSeq = 7;
 			return;
 		}
 
