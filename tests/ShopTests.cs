@@ -149,15 +149,22 @@ public class ShopTests
 			Tap(Shop + "/common_popup_2btn(Clone)/pos/btn_no");
 			Assert.True(StandIn.Until(() => At(Shop + "/common_popup_2btn(Clone)") == null));
 
-			// The server refuses the recovery while AP is full.
+			// The server refuses the recovery while AP is full, and a skill charge it finds unpaid.
 			SaveData.Data.GiftPoint = 50;
 			int ap = SaveData.Data.ap;
-			using (var full = Then(server, "game/shop/purchase/1", "{\"RESULT\": -5003, \"ACCESS_TOKEN_REGEN\": \"\", \"CURRENT_TIME\": 1711929600000}")) {
+			using (var full = Then(server, "game/shop/purchase/1", "{\"RESULT\": -5003, \"ACCESS_TOKEN_REGEN\": \"\", \"CURRENT_TIME\": 1711929600000}",
+				"game/shop/purchase/5", "{\"RESULT\": -5002, \"ACCESS_TOKEN_REGEN\": \"\", \"CURRENT_TIME\": 1711929600000}")) {
 				Tap(Shop + "/scroll_offset/scroll/Table/shop_list_02(Clone)[0]");
 				Tap(Shop + "/common_popup_2btn(Clone)/pos/btn_yes");
 				Assert.True(StandIn.Until(() => Text(Shop + "/common_popup_1btn(Clone)/pos/title_txt") == Msg("sr_error_ap_full_title")));
 				Assert.Contains(full.Requests, r => r.StartsWith("POST /game/shop/purchase/") && r.EndsWith("/1"));
 				Assert.Equal(ap, SaveData.Data.ap);
+				Tap(Shop + "/common_popup_1btn(Clone)/pos/btn_ok");
+				Assert.True(StandIn.Until(() => At(Shop + "/common_popup_1btn(Clone)") == null));
+				Tap(Shop + "/scroll_offset/scroll/Table/shop_list_02(Clone)[2]");
+				Tap(Shop + "/common_popup_2btn(Clone)/pos/btn_yes");
+				Assert.True(StandIn.Until(() => Text(Shop + "/common_popup_2btn(Clone)/pos/title_txt") == Msg("sr_error_short_drop_title")));
+				Assert.Null(At(Shop + "/common_popup_1btn_small(Clone)"));
 			}
 		}
 	}

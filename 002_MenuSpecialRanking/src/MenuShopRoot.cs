@@ -651,6 +651,12 @@ public class MenuShopRoot : MonoBehaviour {
 				case 3:
 					result = SCAPI_ShopContinue.Data.RESULT;
 					break;
+				case 5:
+					result = SCAPI_ShopSkillRecovery.Data.RESULT;
+					break;
+				case 6:
+					result = SCAPI_ShopSkillRecoveryAll.Data.RESULT;
+					break;
 				default:
 					result = SCAPI_ShopItem.Data.RESULT;
 					break;
