@@ -68,8 +68,8 @@ public class MenuHomeBanner
 				} else {
 					if (SCAPI_BannerList.Data!=null && SCAPI_BannerList.Data.RESULT==1) {
 						createBanner();
-						Seq = Sequence.COMPLETE;
 					}
+					Seq = Sequence.COMPLETE;
 				}
 			}
 			break;
