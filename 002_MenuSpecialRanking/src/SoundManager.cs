@@ -251,8 +251,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	void Start() {
 		SetTempo( 130 );
 		
-		LoadSoundList( "xml/soundlist_rc" );
 		grm = Gallerex.Sdk.Util.UnitySingleton<GameResourceManager>.Instance;
+		LoadSoundList( "xml/soundlist_rc" );
 		if( AssetFileManager.Instance.AssetBundleReady )
 		{
 			Load();
