@@ -652,6 +652,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
             wave_turn_count = Resources.Load("INGame/turn_count") as GameObject;
         }
 
+        SingletonMonoBehaviour<GameSystem>.Instance.playScore.InitScore();
         if (m_lobiObject == null) {
             return;
         }
@@ -697,7 +698,6 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject>
                 lobi.ConfirmationRecord(SingletonMonoBehaviour<GameSystem>.Instance.Panel_Center_Center);
             }
         };
-        SingletonMonoBehaviour<GameSystem>.Instance.playScore.InitScore();
     }
     void ResumeInitialize()
     {
