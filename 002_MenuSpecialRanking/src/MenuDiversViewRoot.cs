@@ -1070,8 +1070,12 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			int diverIndex = selloutlist[i];
 
-			MenuUtil.Active(divers[diverIndex], "badge_select_root", false);
-			MenuUtil.Active(divers[diverIndex], "faceicon_notuse", false);
+			// As in SetSelectNumAll, positions beyond the created icons have no cell yet.
+			if (diverIndex < divers.Count)
+			{
+				MenuUtil.Active(divers[diverIndex], "badge_select_root", false);
+				MenuUtil.Active(divers[diverIndex], "faceicon_notuse", false);
+			}
 		}
 
 		selloutlist.Clear();
