@@ -48,9 +48,9 @@ public class SkillDirectAtkEx : Skill {
 		if(this.b_Ready == false){
 			b_Ready = true;
 			this.startCutin();
-			// The hit count is rolled with the int Range overload, so numMax itself is never
-			// chosen. Equal bounds give exactly numMin.
-			this.num = UnityEngine.Random.Range(numMin, numMax);
+			// The hit count is rolled from numMin to numMax, both included. Equal bounds give
+			// exactly numMin.
+			this.num = UnityEngine.Random.Range(numMin, numMax + 1);
 		}
 		else{
 			this.b_Active = false;
